@@ -85,7 +85,7 @@ public class ModalPanelScript : MonoBehaviour {
 				g.GetComponent<UnityEngine.UI.Button> ().onClick.AddListener (() => {
 					buttonDown (btnName);
 				});
-				g.GetComponentInChildren<UnityEngine.UI.Text> ().text = btnName;
+				g.GetComponentInChildren<UnityEngine.UI.Text> (true).text = btnName;
 				i++;
 			}
 		}

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using System;
 using DG.Tweening;
 
-public class Utility {
+public static class Utility {
 	public delegate void EscapeKeyCallback();
 	public static List<EscapeKeyCallback> myEscapeCallbacks = new List<EscapeKeyCallback>();
 
@@ -34,7 +34,7 @@ public class Utility {
         return new Rect(x, yMin2, xMax2 - x, yMax2 - yMin2);
     }
 
-    public static Rect boundingRect(RectTransform trans){
+    public static Rect boundingRect(this RectTransform trans){
         Vector2 size = trans.rect.size;
         Vector2 pivot = trans.pivot;
         return new Rect(trans.localPosition.x - size.x * pivot.x, trans.localPosition.y - size.y * (1 - pivot.y), size.x, size.y);

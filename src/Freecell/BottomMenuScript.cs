@@ -89,7 +89,7 @@ namespace Freecell
 				otherBtn.GetComponent<Button>().onClick.AddListener(() => {
 					buttonDown(btnName);
 				});
-				otherBtn.GetComponentInChildren<Text>().text = btnName;
+				otherBtn.GetComponentInChildren<Text>(true).text = btnName;
 				itemHeightY += 92;
 
 
@@ -104,7 +104,7 @@ namespace Freecell
 			}
 			else
 			{
-				titleTransform.GetComponentInChildren<Text>().text = title;
+				titleTransform.GetComponentInChildren<Text>(true).text = title;
 				titleTransform.gameObject.SetActive(true);
 
 				titleTransform.localPosition = new Vector2(titleTransform.localPosition.x, itemHeightY);

@@ -88,12 +88,12 @@ namespace Freecell
 						timeCondSatisfied = false;
 					}
 				} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_WithoutUndo) {
-					if (Global.getInstance().m_undoUsedPerLevel == 0) {
-						timeCondSatisfied = true;
+					if (Global.getInstance().m_undoUsedPerLevel > 0) {
+						timeCondSatisfied = false;
 					}
 				} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_CardsAtATime) {
-					if (Global.getInstance().m_cardsAtATimePerLevel <= mDailyItem.mCT_para) {
-						timeCondSatisfied = true;
+					if (Global.getInstance().m_cardsAtATimePerLevel > mDailyItem.mCT_para) {
+						timeCondSatisfied = false;
 					}
 				}
 
