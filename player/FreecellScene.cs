@@ -63,7 +63,7 @@ namespace Player
             gc.m_labelTime = Text("Time", bar, 80, 0, 150, 40, "0:00");
             gc.m_labelMoves = Text("Moves", bar, 240, 0, 150, 40, "0");
 
-            // Debug buttons of the original scene: test_Win, and FreeCellDealer.display of the current deal.
+            // Test buttons: test_Win (a public method no code calls) and FreeCellDealer.display of the current deal.
             Button("TestWin", canvas, -270, -550, 90, 30, "Win", gc.test_Win);
             Button("TestDeal", canvas, -170, -550, 90, 30, "Deal", () => new FreeCellDealer(Global.getInstance().m_gameCode).display());
 
@@ -119,6 +119,8 @@ namespace Player
             detailsPanel(details, gc);
 
             Button("StatsDetails", gc.m_statisticsPanel.transform, 0, -420, 180, 80, "Details", details.show);
+            // The panels' buttons also play the button sound (btnSfx).
+            foreach (var button in top.gameObject.GetComponentsInChildren<Button>(true)) button.onClick.AddListener(gc.btnSfx);
             return new[] { camera.gameObject, canvas.gameObject, top.gameObject };
         }
 
