@@ -252,7 +252,7 @@ namespace Player
             Vector2 velocity = (body != null ? body.velocity : Vector2.zero) - (otherBody != null ? otherBody.velocity : Vector2.zero);
             Vector2 at = Vector2.Lerp(self.transform.position, other.transform.position, 0.5f);
             var contact = new ContactPoint2D(at, ((Vector2)(self.transform.position - other.transform.position)).normalized);
-            self.SendMessage("OnCollisionEnter2D", new Collision2D(self.GetComponent<Collider2D>(), other.GetComponent<Collider2D>(), otherBody, velocity, new[] { contact }));
+            self.SendMessage("OnCollisionEnter2D", new Collision2D(other.GetComponent<Collider2D>(), self.GetComponent<Collider2D>(), otherBody, velocity, new[] { contact }));
             frames(1);
         }
 

@@ -19,6 +19,7 @@ namespace Player
             var camera = Camera("Main Camera", 9.6f);
             var bg = canvas("CanvasBg", camera);
             Image("Background", bg, 0, 0, 1080, 1920);
+            // The top marker is level with the resting hexagon, so a dash line reaches it as the hexagon passes it.
             var topDash = Image("TopDash", bg, 0, HexY, 1080, 4).transform;
 
             var physics = Node("CanvasPhysics", null, 0, 0, 1080, 1920);
