@@ -40,13 +40,17 @@ namespace Player
                 for (int rank = 1; rank <= 13; ++rank) card(rank.ToString() + suit, gc.m_transform_card);
             }
             gc.m_parSys_foundations = new GameObject[4];
-            for (int i = 0; i < 4; ++i) gc.m_parSys_foundations[i] = sparks("FoundationSparks" + "cdhs"[i]);
+            for (int i = 0; i < 4; ++i) gc.m_parSys_foundations[i] = sparks("Sparks_" + "cdhs"[i]);
 
             var bar = Image("TopBar", canvas, 0, 540, 640, 56).transform;
             gc.m_labelCode = Text("Game", bar, -240, 0, 150, 40);
             gc.m_labelScore = Text("Score", bar, -80, 0, 150, 40);
             gc.m_labelTime = Text("Time", bar, 80, 0, 150, 40);
             gc.m_labelMoves = Text("Moves", bar, 240, 0, 150, 40);
+
+            // Test buttons: test_Win and test_unityVideo (public methods no code calls).
+            Button("TestWin", canvas, -270, -550, 90, 30, "Win", gc.test_Win);
+            Button("TestVideo", canvas, 270, -550, 90, 30, "Video", gc.test_unityVideo);
 
             // The status bar rests below the screen; moveStatus(true) lifts it into view.
             gc.m_statusPanel = StatusPanel(canvas);
@@ -87,6 +91,10 @@ namespace Player
             statisticsPanel(stats, details, modal);
             detailsPanel(details, gc, stats);
             settingsRow(gc.m_bottomMenu.settingsBtn, gc);
+            foreach (var panel in new Component[] { stats, details, gc.m_inputPanel, gc.m_winningPanel })
+            {
+                foreach (var b in panel.gameObject.GetComponentsInChildren<Button>(true)) b.onClick.AddListener(gc.btnSfx);
+            }
 
             return new[] { camera.gameObject, canvas.gameObject, top.gameObject };
         }
@@ -153,7 +161,7 @@ namespace Player
             w.text_levelcode = Text("WinCode", c, 0, 250, 540, 50);
             w.text_drawcards = Text("WinDraw", c, 0, 200, 540, 50);
             Text("WinHeadNow", c, 60, 130, 160, 40, "This game");
-            Text("WinHeadBest", c, 210, 130, 160, 40, "Best");
+            Text("WinHeadBest", c, 210, 130, 160, 40, "New best");
             string[] caps = { "Score", "Time", "Moves" };
             var cols = new Text[3][];
             for (int k = 0; k < 3; ++k)
