@@ -41,7 +41,6 @@ namespace Tests
             Taps("12c", "7h", "6c", "8h");
         }
 
-        string Label(string name) { return P.Find(name).GetComponent<Text>().text; }
         string ToastText() { return P.Find("Toast").GetComponentInChildren<Text>().text; }
         static string Key(Vector3 v) { return Math.Round(v.x) + "," + Math.Round(v.y); }
         string At(string name) { return Key(P.Find(name).transform.localPosition); }

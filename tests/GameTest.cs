@@ -40,6 +40,11 @@ namespace Tests
             return output.ToString();
         }
 
+        protected string Label(string name)
+        {
+            return P.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+        }
+
         public void Dispose()
         {
             Engine.Reset();

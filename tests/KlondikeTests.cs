@@ -60,7 +60,6 @@ namespace Tests
 
         static string Face(Transform c) { return c.Find("cardback").gameObject.activeSelf ? c.name + "#" : c.name; }
         Vector3 At(string place) { return P.Find(place).transform.localPosition; }
-        string Label(string name) { return P.Find(name).GetComponent<Text>().text; }
         string Toast() { return P.Find("Toast") == null ? "" : P.Find("Toast").GetComponentInChildren<Text>().text; }
 
         // The cards on a foundation or the stock, bottom first.

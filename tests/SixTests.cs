@@ -15,7 +15,6 @@ namespace Tests
         Transform Physics { get { return P.Find("CanvasPhysics").transform; } }
         int Stacks() { return Physics.GetComponentsInChildren<StackScript>().Length; }
         int Blocks() { return Physics.GetComponentsInChildren<BlockScript>().Length; }
-        string Label(string name) { return P.Find(name).GetComponent<Text>().text; }
         GameControllerScript Gc { get { return P.Find("GameController").GetComponent<GameControllerScript>(); } }
 
         static bool Playing(GameObject pool)
