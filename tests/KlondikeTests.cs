@@ -279,6 +279,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ResultsPanelRefusesNextDuringTheCountUpSoTheWinKeepsItsCodeAndExperience()
+        {
+            Load("c13 d13 h13 s12", "", "", "13s||||||", 3);
+            Run("tap 13s", "wait 0.5", "click MenuCancel", "wait 7", "tap 320 600", "wait 0.3", "click WinNext", "wait 10");
+            Assert.NotNull(P.Find("WinningPanel"));
+            Assert.Equal(new List<int> { 3 }, Global.getInstance().m_vecGameCodePlayed);
+            Assert.Equal(100, Global.getInstance().getExp());
+        }
+
+        [Fact]
         public void NewGameMenuReplaysSelectsOrDealsAtRandom()
         {
             Kl();

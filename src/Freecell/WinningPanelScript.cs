@@ -243,10 +243,6 @@ namespace Freecell
 
         public void show(int score, int timeUsed, int moves)
         {
-            // Buttons stay disabled until addExp finishes, so the panel cannot be dismissed
-            // mid-tally.
-            m_btnGroup.disableAll();
-            
             m_score = score;
             m_timeUsed = timeUsed;
             m_moves = moves;
@@ -336,6 +332,9 @@ namespace Freecell
             stat.WriteInt(currentStreak);
             stat.Save("statistics.adv");
             gameObject.SetActive(true);
+            // Buttons stay disabled until addExp finishes, so the panel cannot be dismissed
+            // mid-tally.
+            m_btnGroup.disableAll();
             content.SetActive(false);
             // Starts false, so an escape dismissal clears the table instead of resetting, unless
             // btnCallback(true) sets it.

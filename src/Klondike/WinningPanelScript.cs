@@ -213,8 +213,6 @@ public class WinningPanelScript : MonoBehaviour {
 	/// </summary>
 	public void show(int score, int timeUsed, int moves, int gameLeastDraw)
 	{
-		m_btnGroup.disableAll ();
-
 		m_score = score;
 		m_timeUsed = timeUsed;
 		m_moves = moves;
@@ -311,6 +309,7 @@ public class WinningPanelScript : MonoBehaviour {
 		bufS.Save (fileName);
 
 		gameObject.SetActive (true);
+		m_btnGroup.disableAll ();
 		content.SetActive (false);
 
 		m_shouldResetWhenOver = false;
