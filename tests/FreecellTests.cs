@@ -401,13 +401,25 @@ namespace Tests
         }
 
         [Fact]
-        public void UndoOfAMoveFromAFreeCellPutsTheCardBackAndCostsFive()
+        public void UndoOfAFreeCellCardPutOnTheFoundationPutsItBackAndTakesItsPointsAndDailyCount()
         {
-            FoundationOpening();
-            Run("click Undo", "wait 0.3", "click Undo", "wait 0.3");
+            Fc(1);
+            var item = Global.getInstance().mDailyItems[0];
+            item.clearItem();
+            item.mEDIT = DailyItem.eDailyItemType.EDIT_MoveToFoundation;
+            item.mParas.AddRange(new[] { 1, 0 });
+            item.mCom_Total = 40;
+            Taps("9c", "3d", "2c", "1c", "1s", "2c");
+            Assert.Equal("30", Label("Score"));
+            Assert.Equal(2, item.mCom_Cur);
+            Run("click Undo", "wait 0.3");
             Assert.Equal("2c", Pile("FreeCell2"));
             Assert.Equal("1c", Pile("Foundation0"));
+            Assert.Equal("15", Label("Score"));
+            Taps("2c");
+            Run("click Undo", "wait 0.3");
             Assert.Equal("10", Label("Score"));
+            Assert.Equal(1, item.mCom_Cur);
         }
 
         [Fact]

@@ -210,7 +210,7 @@ namespace Tests
             Assert.Equal("110", Label("Score"));
         }
 
-        // The undo of a column move gives the uncovered card its face back: face down takes the +5 off, face up adds it.
+        // The undo of a column move gives the uncovered card its face back: face down takes the +5 off, face up costs nothing.
         [Fact]
         public void UndoOfAColumnMoveRestoresTheUncoveredFace()
         {
@@ -220,11 +220,11 @@ namespace Tests
             Assert.Equal("115", Label("Score"));
             Run("click Undo", "wait 0.6");
             Assert.Equal("10d 8h", Col(6));
-            Assert.Equal("120", Label("Score"));
+            Assert.Equal("115", Label("Score"));
             Run("click Undo", "wait 0.6");
             Assert.Equal("9s# 3c", Col(0));
             Assert.Equal("1c 2c", Pile("Foundation0"));
-            Assert.Equal("100", Label("Score"));
+            Assert.Equal("95", Label("Score"));
         }
 
         [Fact]

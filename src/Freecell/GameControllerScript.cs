@@ -2051,6 +2051,8 @@ namespace Freecell
                             {
                                 foundation.RemoveAt(foundation.Count - 1);
                             }
+                            isScoreMinus = true;
+                            Global.getInstance().mtfRefresh(getSymbol(intCard), intCard >> 4, false, (int)m_time, int.Parse(m_movesUsed));
                         }
                         m_freecells[toCellX] = selCard;
 

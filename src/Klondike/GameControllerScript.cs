@@ -1549,8 +1549,8 @@ namespace Klondike
 						else if("t"==tar)
 						{
 							// parts[2] is whether the card left uncovered by the move was already
-							// face up. Undo restores that face, and adds or removes the turn-card
-							// score to match.
+							// face up. Undo restores that face, and removes the turn-card score
+							// when the move turned it.
 							bool flip   = bool.Parse (parts [2]);
 							int left = from.IndexOf ("(");
 							if (left != -1) 
@@ -1599,10 +1599,10 @@ namespace Klondike
 								if(srcArray.Count>0)
 								{
 									srcArray [srcArray.Count - 1].flip (flip, true);
-									// Undo adds the turn bonus back when the card was face up and
-									// takes it off when it was face down. The running total can
+									// Undo takes the turn bonus off when the card was face down, as the
+									// move turned it; a face-up card earned none. The running total can
 									// still be pulled up by the later clamp at zero in addScore.
-									m_scoreThisMove += flip ? kStepScore_TurnTableauCard : (-kStepScore_TurnTableauCard);
+									m_scoreThisMove -= flip ? 0 : kStepScore_TurnTableauCard;
 								}
 								Vector2 pos;
 								vectorArr arr2 = getTableauPos (arrXY.x);
