@@ -132,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void StockDrawsOneOrThreeThenTheWasteGoesBackForAHundred()
+        public void StockDrawsOneOrThreeThenTheWasteGoesBackInOrderForAHundred()
         {
             Load("c13 d13 h7 s13", "", "", "||||||");
             Run("click Stock", "wait 0.5");
@@ -142,9 +142,13 @@ namespace Tests
             Assert.Equal("13h 12h 11h 10h 9h 8h", Waste());
             Run("click Stock", "wait 0.5");
             Assert.Equal("", Waste());
-            Assert.Equal("13h# 12h# 11h# 10h# 9h# 8h#", Pile("Stock"));
+            Assert.Equal("8h# 9h# 10h# 11h# 12h# 13h#", Pile("Stock"));
             Assert.Equal("0", Label("Score"));
             Assert.Equal("53", Label("Moves"));
+            Run("click Stock", "wait 0.5");
+            Assert.Equal("13h 12h 11h", Waste());
+            Run("click Undo", "wait 0.5", "click Undo", "wait 0.5");
+            Assert.Equal("13h 12h 11h 10h 9h 8h", Waste());
         }
 
         [Fact]
@@ -266,6 +270,7 @@ namespace Tests
             Assert.Equal("The cards are in order. Finish the game automatically?", Label("MenuTitleText"));
             Run("click Auto-complete", "wait 4");
             Assert.Equal(Suit('h', 13), Pile("Foundation2"));
+            Assert.Equal("220", Label("Score"));
             Run("wait 7", "tap 320 600", "wait 5");
             Assert.Equal("Deal #777", Label("WinCode"));
             Assert.Equal("(Draw one)", Label("WinDraw"));

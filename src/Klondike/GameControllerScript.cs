@@ -1219,6 +1219,7 @@ namespace Klondike
 						tab.Remove (c);
 						moveAndFreeSelCards ();
 						addOneMove ();
+						addScore (m_scoreThisMove);
 						Invoke ("autoComSch", 0.2f);
 						tabFD = true;
 						break;
@@ -1237,6 +1238,7 @@ namespace Klondike
 					m_waste.Remove (c);
 					moveAndFreeSelCards ();
 					addOneMove ();
+					addScore (m_scoreThisMove);
 					Invoke ("autoComSch", 0.2f);
 					tabFD = true;
 				}
@@ -1398,6 +1400,9 @@ namespace Klondike
 					} 
 					else 
 					{
+						// The waste is turned over as a pile, so its first card drawn is drawn
+						// first again.
+						m_waste.Reverse ();
 						foreach (Card c in m_waste) 
 						{
 							m_stock.Add (c);
@@ -1468,9 +1473,11 @@ namespace Klondike
 						} 
 						else 
 						{
+							m_stock.Reverse ();
 							foreach (Card c in m_stock) 
 							{
 								m_waste.Add (c);
+								c.trans.SetAsLastSibling ();
 							}
 							m_stock.Clear ();
 							syncWastes (true);
