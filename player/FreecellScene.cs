@@ -261,7 +261,7 @@ namespace Player
                 item.mSliderAndTick.mSlider = item.mSlider.gameObject;
                 item.mSliderAndTick.mTick = Image("DailyTick" + i, item.mSliderAndTick.transform, 0, 0, 40, 40).gameObject;
                 item.mSliderAndTick.mTick.SetActive(false);
-                item.mTextCom = Text("DailyCount" + i, t, 140, -30, 100, 40);
+                item.mTextCom = Text("DailyCount" + i, item.mSlider.transform, 200, 0, 100, 40);
                 item.mBottomBtns = Node("DailyButtons" + i, t, 0, -80, 560, 60).AddComponent<DailyItemBottomBtnScript>();
                 item.mBottomBtns.mBtnPlay = Button("DailyPlay" + i, item.mBottomBtns.transform, 150, 0, 200, 56, "Play", item.playBtn).gameObject;
                 item.mBottomBtns.mBtnRenew = Button("DailyRenew" + i, item.mBottomBtns.transform, -150, 0, 200, 56, "Renew", item.renewBtn).gameObject;

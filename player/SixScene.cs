@@ -34,6 +34,7 @@ namespace Player
             var hexImage = Image("Hexagon", physics.transform, 0, HexY, 180, 180);
             var hex = hexImage.gameObject;
             hex.AddComponent<Rigidbody2D>();
+            hex.AddComponent<BoxCollider2D>();
             hex.AddComponent<AudioSource>().clip = Clip("hit");
             var hexScript = hex.AddComponent<HexagonScript>();
             hexScript.m_pool_particle = sparks;
@@ -154,7 +155,8 @@ namespace Player
             Text("BestLabel", panel, 200, 360, 300, 70, "Best");
             mp.mText_best = Text("PanelBest", panel, 200, 270, 300, 100, "0");
 
-            // The colour samples are a toggle group: turning one on turns the others off and picks its colour.
+            // The colour samples are a toggle group: turning one on turns the others off and picks its colour;
+            // the chosen one can't be switched off.
             mp.mToggle_hexs = new Toggle[Outer.Length];
             gc.m_chosenHexs = new ChosenHexScript[Outer.Length];
             for (int i = 0; i < Outer.Length; ++i)
@@ -162,7 +164,7 @@ namespace Player
                 int k = i;
                 var t = mp.mToggle_hexs[i] = Toggle("Hex" + i, panel, -330 + 220 * i, 0, 180, 180, i == 0, on =>
                 {
-                    if (!on) return;
+                    if (!on) { if (!System.Array.Exists(mp.mToggle_hexs, h => h.isOn)) mp.mToggle_hexs[k].isOn = true; return; }
                     foreach (var other in mp.mToggle_hexs) if (other != mp.mToggle_hexs[k]) other.isOn = false;
                     mp.hexChosen(k);
                 });

@@ -334,6 +334,7 @@ namespace Tests
             Assert.True(items.All(i => i.mCom));
             Assert.Equal("Earned: 300", Label("DailyReward2"));
             Assert.NotNull(P.Find("DailyBonusTick"));
+            Assert.Null(P.Find("DailyCount0"));
             Run("wait 40");
             Assert.Equal(100 + 200 + 200 + 300 + 1000, Global.getInstance().getExp());
         }

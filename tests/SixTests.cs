@@ -121,7 +121,8 @@ namespace Tests
             string log = Logged("click Pause", "wait 0.1");
             Assert.Equal(0f, Time.timeScale);
             Assert.DoesNotContain("interstitial", log);
-            Run("click Sound", "click Hex2", "wait 0.1");
+            Run("click Sound", "click Hex2", "click Hex2", "wait 0.1");
+            Assert.True(P.Find("Hex2").GetComponent<Toggle>().isOn);
             Assert.Equal(0f, AudioListener.volume);
             Assert.Equal(Gc.m_chosenHexs[2].mImgOuter.color, P.Find("Hexagon").GetComponent<Image>().color);
             Run("click Play", "wait 0.1");
@@ -154,6 +155,7 @@ namespace Tests
             Run("move Block 7 0", "collide EdgeRight Block");
             Assert.Equal(blocks - 1, Blocks());
             Assert.Equal(blocks - 1, Gc.m_blocks.Count);
+            Assert.DoesNotContain("Exception", Logged("collide EdgeRight Hexagon"));
         }
 
         [Fact]
