@@ -90,6 +90,50 @@ namespace Player
             return w;
         }
 
+        // Pivot at the top-left corner, as the cards and the places they go to have.
+        public static RectTransform Corner(Component c)
+        {
+            var rt = (RectTransform)c.transform;
+            rt.pivot = new Vector2(0, 1);
+            return rt;
+        }
+
+        // The level bar NAME: a read-only 400x24 slider with two AudioSources and the texts NAMELv, NAMETitle, NAMEExp and
+        // NAMEAdd (hidden) on T, the game's LevelUIScript (FreeCell's and Klondike's have the same fields).
+        public static T LevelUI<T>(string name, Transform parent, float x, float y) where T : MonoBehaviour
+        {
+            var slider = Slider(name, parent, x, y, 400, 24, 0, null);
+            slider.interactable = false;
+            var go = slider.gameObject;
+            go.AddComponent<AudioSource>();
+            go.AddComponent<AudioSource>();
+            dynamic level = go.AddComponent<T>();
+            level.text_lv = Text(name + "Lv", go.transform, -170, 34, 120, 36);
+            level.text_designation = Text(name + "Title", go.transform, 100, 34, 260, 36);
+            level.text_exp = Text(name + "Exp", go.transform, 0, 0, 200, 24);
+            level.text_addExp = Text(name + "Add", go.transform, 16, 0, 120, 30);
+            level.text_addExp.gameObject.SetActive(false);
+            level.audioClip_levelexpin = Clip("levelexpin");
+            return level;
+        }
+
+        // The results rows of a win panel under the headers "This game" and BEST: the captions Score, Time and Moves,
+        // each with "Win<row>" (this game) and "WinBest<row>" beside it; returned by row.
+        public static Text[][] WinRows(Transform content, float y, string best)
+        {
+            Text("WinThisGame", content, 40, y + 70, 160, 40, "This game");
+            Text("WinBest", content, 200, y + 70, 160, 40, best);
+            string[] rows = { "Score", "Time", "Moves" };
+            var labels = new Text[3][];
+            for (int i = 0; i < 3; ++i)
+            {
+                float at = y - 70 * i;
+                Text("Win" + rows[i] + "Caption", content, -180, at, 160, 40, rows[i]);
+                labels[i] = new[] { Text("Win" + rows[i], content, 40, at, 160, 40), Text("WinBest" + rows[i], content, 200, at, 160, 40) };
+            }
+            return labels;
+        }
+
         // The status bar ("StatusPanel"): a 640x88 raycast-target bar just below the screen's bottom edge;
         // moveStatus(true) raises it into view. The caller adds its buttons.
         public static StatusPanelScript StatusPanel(Transform parent)

@@ -34,11 +34,11 @@ namespace Player
             gc.m_transform_freecells = new RectTransform[4];
             for (int i = 0; i < 4; ++i)
             {
-                gc.m_transform_foundations[i] = corner(Image("Foundation" + i, table, colX(i), 500, CW, CH));
-                gc.m_transform_freecells[i] = corner(Image("FreeCell" + i, table, colX(i + 4), 500, CW, CH));
+                gc.m_transform_foundations[i] = Corner(Image("Foundation" + i, table, colX(i), 500, CW, CH));
+                gc.m_transform_freecells[i] = Corner(Image("FreeCell" + i, table, colX(i + 4), 500, CW, CH));
             }
             gc.m_transform_tableaus = new RectTransform[8];
-            for (int i = 0; i < 8; ++i) gc.m_transform_tableaus[i] = corner(Image("Column" + i, table, colX(i), 380, CW, CH));
+            for (int i = 0; i < 8; ++i) gc.m_transform_tableaus[i] = Corner(Image("Column" + i, table, colX(i), 380, CW, CH));
             gc.m_transform_card = (RectTransform)Node("Cards", table, 0, 0, CW, CH).transform;
             foreach (char suit in "cdhs")
             {
@@ -46,7 +46,7 @@ namespace Player
                 {
                     var card = Image(rank.ToString() + suit, gc.m_transform_card, 0, -700, CW, CH, true);
                     card.gameObject.tag = "Card";
-                    corner(card);
+                    Corner(card);
                 }
             }
             gc.m_parSys_foundations = new GameObject[4];
@@ -93,7 +93,7 @@ namespace Player
             var levelTop = Image("LevelTopPanel", top, 0, 568 + 60, 640, 120).gameObject;
             levelTop.AddComponent<AudioSource>();
             var levelTopPanel = levelTop.AddComponent<LevelTopPanelScript>();
-            levelTopPanel.level = levelUI("TopLevel", levelTop.transform, 0, -20);
+            levelTopPanel.level = LevelUI<LevelUIScript>("TopLevel", levelTop.transform, 0, -20);
             gc.m_toast = Toast(top);
             var modal = ModalPanel(top);
 
@@ -126,31 +126,6 @@ namespace Player
 
         static float colX(int i) { return -317 + 80 * i; }
 
-        // Pivot at the top-left corner, as the cards and the places they go to have.
-        static RectTransform corner(Component c)
-        {
-            var rt = (RectTransform)c.transform;
-            rt.pivot = new Vector2(0, 1);
-            return rt;
-        }
-
-        static LevelUIScript levelUI(string name, Transform parent, float x, float y)
-        {
-            var slider = Slider(name, parent, x, y, 400, 24, 0, null);
-            slider.interactable = false;
-            var go = slider.gameObject;
-            go.AddComponent<AudioSource>();
-            go.AddComponent<AudioSource>();
-            var level = go.AddComponent<LevelUIScript>();
-            level.text_lv = Text(name + "Lv", go.transform, -170, 34, 120, 36);
-            level.text_designation = Text(name + "Title", go.transform, 100, 34, 260, 36);
-            level.text_exp = Text(name + "Exp", go.transform, 0, 0, 200, 24);
-            level.text_addExp = Text(name + "Add", go.transform, 16, 0, 120, 30);
-            level.text_addExp.gameObject.SetActive(false);
-            level.audioClip_levelexpin = Clip("levelexpin");
-            return level;
-        }
-
         static WinningPanelScript winningPanel(Transform top, GameControllerScript gc, LevelTopPanelScript levelTop)
         {
             var go = Backdrop("WinningPanel", top);
@@ -162,16 +137,7 @@ namespace Player
             wp.text_top = Text("WinTop", c, 0, 300, 500, 60);
             wp.text_levelcode = Text("WinCode", c, 0, 220, 500, 50);
             wp.text_totalcom = Text("WinTotal", c, 0, 160, 500, 50);
-            Text("WinThisGame", c, 40, 90, 160, 40, "This game");
-            Text("WinBest", c, 200, 90, 160, 40, "Best");
-            string[] rows = { "Score", "Time", "Moves" };
-            var labels = new Text[3][];
-            for (int i = 0; i < 3; ++i)
-            {
-                float y = 20 - 70 * i;
-                Text("Win" + rows[i] + "Caption", c, -180, y, 160, 40, rows[i]);
-                labels[i] = new[] { Text("Win" + rows[i], c, 40, y, 160, 40), Text("WinBest" + rows[i], c, 200, y, 160, 40) };
-            }
+            var labels = WinRows(c, 20, "Best");
             wp.vecLabel_score = labels[0];
             wp.vecLabel_time = labels[1];
             wp.vecLabel_moves = labels[2];
@@ -191,7 +157,7 @@ namespace Player
             var go = Backdrop("StatisticsPanel", top);
             var sp = go.AddComponent<StatisticsPanelScript>();
             Text("StatsTitle", go.transform, 0, 500, 600, 60, "Statistics");
-            sp.level = levelUI("StatsLevel", go.transform, 0, 400);
+            sp.level = LevelUI<LevelUIScript>("StatsLevel", go.transform, 0, 400);
             sp.m_textValues = new Text[StatCaptions.Length];
             for (int i = 0; i < StatCaptions.Length; ++i)
             {

@@ -28,12 +28,12 @@ namespace Player
             for (int i = 0; i < 4; ++i) gc.mPanelBgs[i] = new Sprite { name = "TableBg" + i };
             var table = Node("Table", gc.m_cardPanel.transform, -CW / 2, 0).transform;
             gc.m_transform_foundations = new RectTransform[4];
-            for (int i = 0; i < 4; ++i) gc.m_transform_foundations[i] = corner(Image("Foundation" + i, table, -270 + 90 * i, 490, CW, CH));
-            gc.m_transform_waste = corner(Image("Waste", table, 135, 490, CW, CH));
-            gc.m_transform_stock = corner(Button("Stock", table, 270, 490, CW, CH, null, () => gc.drawCards()));
+            for (int i = 0; i < 4; ++i) gc.m_transform_foundations[i] = Corner(Image("Foundation" + i, table, -270 + 90 * i, 490, CW, CH));
+            gc.m_transform_waste = Corner(Image("Waste", table, 135, 490, CW, CH));
+            gc.m_transform_stock = Corner(Button("Stock", table, 270, 490, CW, CH, null, () => gc.drawCards()));
             gc.m_transform_stock.gameObject.AddComponent<StockHintGlow>().mHintGlow = Image("StockGlow", gc.m_transform_stock, CW / 2, -CH / 2, CW + 8, CH + 8).transform;
             gc.m_transform_tableaus = new RectTransform[7];
-            for (int i = 0; i < 7; ++i) gc.m_transform_tableaus[i] = corner(Image("Column" + i, table, -270 + 90 * i, 350, CW, CH));
+            for (int i = 0; i < 7; ++i) gc.m_transform_tableaus[i] = Corner(Image("Column" + i, table, -270 + 90 * i, 350, CW, CH));
             gc.m_transform_card = (RectTransform)Node("Cards", table, 0, 0, CW, CH).transform;
             foreach (char suit in "cdhs")
             {
@@ -103,7 +103,7 @@ namespace Player
         {
             var p = s.transform;
             Text("StatsTitle", p, 0, 500, 600, 60, "Statistics");
-            s.level = levelUI(p, 420);
+            s.level = LevelUI<LevelUIScript>("StatsLevel", p, 0, 420);
             Text("DrawOneCaption", p, 120, 340, 130, 40, "Draw one");
             Text("DrawThreeCaption", p, 250, 340, 130, 40, "Draw three");
             for (int i = 0; i < Rows.Length; ++i) Text(Rows[i] + "Caption", p, -150, 290 - 50 * i, 260, 40, RowCaptions[i]);
@@ -160,15 +160,7 @@ namespace Player
             w.text_top = Text("WinTop", c, 0, 320, 540, 70);
             w.text_levelcode = Text("WinCode", c, 0, 250, 540, 50);
             w.text_drawcards = Text("WinDraw", c, 0, 200, 540, 50);
-            Text("WinHeadNow", c, 60, 130, 160, 40, "This game");
-            Text("WinHeadBest", c, 210, 130, 160, 40, "New best");
-            string[] caps = { "Score", "Time", "Moves" };
-            var cols = new Text[3][];
-            for (int k = 0; k < 3; ++k)
-            {
-                Text("Win" + caps[k] + "Caption", c, -180, 70 - 60 * k, 180, 40, caps[k]);
-                cols[k] = new[] { Text("Win" + caps[k], c, 60, 70 - 60 * k, 160, 40), Text("WinBest" + caps[k], c, 210, 70 - 60 * k, 160, 40) };
-            }
+            var cols = WinRows(c, 60, "New best");
             w.vecLabel_score = cols[0];
             w.vecLabel_time = cols[1];
             w.vecLabel_moves = cols[2];
@@ -189,7 +181,7 @@ namespace Player
             var p = Image("LevelTopPanel", top, 0, 568 + 50, 640, 100);
             p.gameObject.AddComponent<AudioSource>();
             var l = p.gameObject.AddComponent<LevelTopPanelScript>();
-            l.level = levelUI(p.transform, -20);
+            l.level = LevelUI<LevelUIScript>("Level", p.transform, 0, -20);
             return l;
         }
 
@@ -214,20 +206,12 @@ namespace Player
             sb.mDropdown_hint = Dropdown("HintDelay", r, 180, 0, 220, 70, new[] { "At once", "2 seconds", "5 seconds", "10 seconds", "No hints" }, sb.hintDelay);
         }
 
-        // Pivot at the top-left corner, as the cards and the places they go to have.
-        static RectTransform corner(Component c)
-        {
-            var rt = (RectTransform)c.transform;
-            rt.pivot = new Vector2(0, 1);
-            return rt;
-        }
-
         // A card, face down and below the screen.
         static void card(string name, Transform parent)
         {
             var go = Node(name, parent, 0, -600, CW, CH);
             go.tag = "Card";
-            corner(go.transform);
+            Corner(go.transform);
             Image("cardfront", go.transform, CW / 2, -CH / 2, CW, CH);
             Image("cardback", go.transform, CW / 2, -CH / 2, CW, CH);
             Image("hintglow", go.transform, CW / 2, -CH / 2, CW + 8, CH + 8).gameObject.SetActive(false);
@@ -240,23 +224,6 @@ namespace Player
             go.AddComponent<ParticleSystem>();
             go.AddComponent<Freecell.DestroyFinishedParticle>();
             return go;
-        }
-
-        static LevelUIScript levelUI(Transform parent, float y)
-        {
-            var bar = Image("LevelUI", parent, 0, y, 420, 24);
-            var slider = bar.gameObject.AddComponent<Slider>();
-            slider.interactable = false;
-            bar.gameObject.AddComponent<AudioSource>();
-            bar.gameObject.AddComponent<AudioSource>();
-            var level = bar.gameObject.AddComponent<LevelUIScript>();
-            level.text_lv = Text("Level", bar.transform, -170, 32, 120, 36);
-            level.text_designation = Text("Title", bar.transform, 100, 32, 260, 36);
-            level.text_exp = Text("Exp", bar.transform, 0, 0, 200, 24);
-            level.text_addExp = Text("AddExp", bar.transform, 16, 0, 120, 30);
-            level.text_addExp.gameObject.SetActive(false);
-            level.audioClip_levelexpin = Clip("levelexpin");
-            return level;
         }
 
         static Text[] statColumn(Transform panel, string suffix, float x)

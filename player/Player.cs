@@ -247,12 +247,9 @@ namespace Player
             string[] w = rest.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (w.Length != 2) throw new ArgumentException("collide NAME OTHER");
             GameObject self = need(w[0]), other = need(w[1]);
-            var body = self.GetComponent<Rigidbody2D>();
-            var otherBody = other.GetComponent<Rigidbody2D>();
-            Vector2 velocity = (body != null ? body.velocity : Vector2.zero) - (otherBody != null ? otherBody.velocity : Vector2.zero);
             Vector2 at = Vector2.Lerp(self.transform.position, other.transform.position, 0.5f);
             var contact = new ContactPoint2D(at, ((Vector2)(self.transform.position - other.transform.position)).normalized);
-            self.SendMessage("OnCollisionEnter2D", new Collision2D(other.GetComponent<Collider2D>(), self.GetComponent<Collider2D>(), otherBody, velocity, new[] { contact }));
+            self.SendMessage("OnCollisionEnter2D", new Collision2D(other.GetComponent<Collider2D>(), new[] { contact }));
             frames(1);
         }
 

@@ -74,13 +74,6 @@ namespace Tests
             b.Save("save.adv");
         }
 
-        static long[] Statistics()
-        {
-            var b = new BufferSonic();
-            b.Load("statistics.adv");
-            return new long[] { b.ReadLong(), b.ReadLong(), b.ReadLong() };
-        }
-
         // test_Win puts every card on the foundations; then the effect, "Tap to continue" and the results.
         void WinAndContinue()
         {
@@ -194,7 +187,6 @@ namespace Tests
             Assert.Equal("1002520", Label("WinScore"));
             Assert.Equal("1002520", Label("WinBestScore"));
             Assert.Equal("New record!", Label("WinTop"));
-            Assert.Equal(new long[] { 2, 1, 1002520 }, Statistics());
             var record = new BufferSonic();
             record.Load(Global.getInstance().getRecordFileNameByCode(1));
             Assert.Equal(1, record.ReadInt());

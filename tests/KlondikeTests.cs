@@ -88,11 +88,15 @@ namespace Tests
             return string.Join(" ", Cards().Where(c => c.Find("hintglow").gameObject.activeSelf).Select(c => c.name).OrderBy(n => n));
         }
 
+        // Played, won, the current and the longest win streak.
         long[] Statistics(int draw)
         {
             var b = new BufferSonic();
             b.Load(Global.getInstance().getStatisticsFileName(draw));
-            return new[] { b.ReadLong(), b.ReadLong() };
+            long played = b.ReadLong(), won = b.ReadLong();
+            b.ReadLong();
+            for (int i = 0; i < 5; ++i) b.ReadInt();
+            return new[] { played, won, b.ReadInt(), b.ReadInt() };
         }
 
         // A saved game one king from the end, won: the effect, a tap, the results, Close.
@@ -244,14 +248,12 @@ namespace Tests
             Assert.Equal("", Glowing());
         }
 
-        // A foundation move is hinted alone; else the waste and every column run that fits; else the stock;
+        // A foundation move is hinted alone (above); else the waste and every column run that fits; else the stock;
         // after a full pass through the stock with no move, nothing.
         [Fact]
         public void HintChoosesAFoundationMoveThenColumnMovesThenTheStock()
         {
             Load("c2 d2 h0 s0", "6h", "", Moves);
-            Run("wait 6");
-            Assert.Equal("3c", Glowing());
             Run("tap 3c", "wait 6");
             Assert.Equal("13s 6h 7s 8h", Glowing());
             Load("c13 d13 h13 s9", "", "11s", "10s# 12s|13s|||||");
@@ -274,13 +276,15 @@ namespace Tests
             Run("wait 7", "tap 320 600", "wait 5");
             Assert.Equal("Deal #777", Label("WinCode"));
             Assert.Equal("(Draw one)", Label("WinDraw"));
-            Assert.Equal(new long[] { 1, 1 }, Statistics(1));
-            Assert.Equal(new long[] { 0, 0 }, Statistics(3));
+            Assert.Equal(new long[] { 1, 1, 1, 1 }, Statistics(1));
+            Assert.Equal(new long[] { 0, 0, 0, 0 }, Statistics(3));
             Assert.Equal(new List<int> { 777 }, Global.getInstance().m_vecGameCodePlayed);
             Assert.True(File.Exists(Path.Combine(Data, "Klondike", Global.getInstance().getRecordFileNameByCode(777, 1))));
             Run("wait 6");
             Assert.Equal(100, Global.getInstance().getExp());
-            Assert.Equal("Lv. 2", Label("Level"));
+            Assert.Equal("Lv. 2", Label("LevelLv"));
+            Run("click WinNext", "wait 3", "click NewGame", "wait 0.5", "click Replay", "wait 3");
+            Assert.Equal(new long[] { 2, 1, 0, 1 }, Statistics(1));
         }
 
         [Fact]
@@ -300,7 +304,7 @@ namespace Tests
             string code = Label("Game");
             Run("click NewGame", "wait 0.5", "click Replay", "wait 3");
             Assert.Equal(code, Label("Game"));
-            Assert.Equal(new long[] { 1, 0 }, Statistics(1));
+            Assert.Equal(new long[] { 1, 0, 0, 0 }, Statistics(1));
             Run("click NewGame", "wait 0.5", "click Select deal", "wait 0.5", "set CodeInput 0", "click InputOK");
             Assert.Equal("Enter a deal number from 1 to 1000000", Toast());
             Run("set CodeInput 1234", "click InputOK", "wait 3");

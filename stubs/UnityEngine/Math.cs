@@ -60,7 +60,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 
 		public override bool Equals(object o) { return o is Vector3 v && x == v.x && y == v.y && z == v.z; }
@@ -171,8 +170,6 @@ namespace UnityEngine
 	{
 		static System.Random s_random = new System.Random();
 
-		public static void InitState(int seed) { s_random = new System.Random(seed); }
 		public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)s_random.NextDouble() * (max - min); }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Engine.s_invokes.Add(new Engine.Timer { owner = this, method = methodName, due = Time.s_time + time, repeat = -1 }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.s_invokes.Add(new Engine.Timer { owner = this, method = methodName, due = Time.s_time + time, repeat = repeatRate }); }
-		public void CancelInvoke() { Engine.s_invokes.RemoveAll(t => ReferenceEquals(t.owner, this)); }
 		public void CancelInvoke(string methodName) { Engine.s_invokes.RemoveAll(t => ReferenceEquals(t.owner, this) && t.method == methodName); }
 		public bool IsInvoking(string methodName) { return Engine.s_invokes.Exists(t => ReferenceEquals(t.owner, this) && t.method == methodName); }
 
@@ -53,8 +52,6 @@ namespace UnityEngine
 		public static float timeScale = 1;
 		public static float deltaTime { get; internal set; }
 		public static float smoothDeltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
-		public static float time { get { return (float)s_time; } }
 	}
 
 	public static class Engine
@@ -81,7 +78,7 @@ namespace UnityEngine
 			s_scene = null;
 			Time.s_time = 0;
 			Time.timeScale = 1;
-			Time.deltaTime = Time.smoothDeltaTime = Time.unscaledDeltaTime = 0;
+			Time.deltaTime = Time.smoothDeltaTime = 0;
 			Input.mousePosition = Vector3.zero;
 			Input.hostMouseDown = Input.hostMouseHeld = Input.hostMouseUp = false;
 			Input.hostKeysDown.Clear();
@@ -111,7 +108,6 @@ namespace UnityEngine
 		public static void Step(float dt)
 		{
 			s_frame++;
-			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = Time.smoothDeltaTime = dt * Time.timeScale;
 			Time.s_time += Time.deltaTime;
 			List<MonoBehaviour> live = LiveBehaviours();

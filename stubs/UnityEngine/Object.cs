@@ -23,7 +23,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name; }
 
-		public static T Instantiate<T>(T original) where T : Object { return Engine.Instantiate(original, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return Engine.Instantiate(original, parent); }
 		public static void Destroy(Object obj) { Engine.Destroy(obj); }
 	}
@@ -156,7 +155,7 @@ namespace UnityEngine
 		public Vector3 localScale { get; set; } = Vector3.one;
 		public Vector3 localEulerAngles { get; set; }
 
-		public Transform parent { get { return m_parent; } set { SetParent(value); } }
+		public Transform parent { get { return m_parent; } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
 

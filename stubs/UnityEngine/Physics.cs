@@ -37,19 +37,13 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider { get; }
-		public Collider2D otherCollider { get; }
-		public Rigidbody2D rigidbody { get; }
-		public Vector2 relativeVelocity { get; }
 		public ContactPoint2D[] contacts { get; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 
-		public Collision2D(Collider2D collider, Collider2D otherCollider, Rigidbody2D rigidbody, Vector2 relativeVelocity, ContactPoint2D[] contacts)
+		public Collision2D(Collider2D collider, ContactPoint2D[] contacts)
 		{
 			this.collider = collider;
-			this.otherCollider = otherCollider;
-			this.rigidbody = rigidbody;
-			this.relativeVelocity = relativeVelocity;
 			this.contacts = contacts;
 		}
 	}

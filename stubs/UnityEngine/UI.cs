@@ -67,7 +67,6 @@ namespace UnityEngine
 	// Orthographic: world = position + (screen - screen centre) * 2 * orthographicSize / Screen.height.
 	public sealed class Camera : Behaviour
 	{
-		public bool orthographic;
 		public float orthographicSize = 5;
 
 		public static Camera main
@@ -116,11 +115,10 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public bool raycastTarget = true;
-		internal float m_alpha = 1;
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { m_alpha = alpha; }
+		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
 	}
 
 	public class Image : Graphic
