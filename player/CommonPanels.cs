@@ -134,6 +134,16 @@ namespace Player
             return labels;
         }
 
+        // The results panel's button row "WinButtons": "WinNext" (→ callback(true)) and "WinClose" (→ callback(false)),
+        // under the BtnGroupScript it returns.
+        public static BtnGroupScript WinButtons(Transform border, float y, System.Action<bool> callback)
+        {
+            var group = Node("WinButtons", border, 0, y, 560, 90);
+            Button("WinNext", group.transform, 140, 0, 240, 80, "Next", () => callback(true));
+            Button("WinClose", group.transform, -140, 0, 240, 80, "Close", () => callback(false));
+            return group.AddComponent<BtnGroupScript>();
+        }
+
         // The status bar ("StatusPanel"): a 640x88 raycast-target bar just below the screen's bottom edge;
         // moveStatus(true) raises it into view. The caller adds its buttons.
         public static StatusPanelScript StatusPanel(Transform parent)

@@ -141,10 +141,7 @@ namespace Player
             wp.vecLabel_score = labels[0];
             wp.vecLabel_time = labels[1];
             wp.vecLabel_moves = labels[2];
-            var buttons = Node("WinButtons", wp.border, 0, -380, 560, 90);
-            wp.m_btnGroup = buttons.AddComponent<BtnGroupScript>();
-            Button("WinNext", buttons.transform, 140, 0, 240, 80, "Next", () => wp.btnCallback(true));
-            Button("WinClose", buttons.transform, -140, 0, 240, 80, "Close", () => wp.btnCallback(false));
+            wp.m_btnGroup = WinButtons(wp.border, -380, wp.btnCallback);
             wp.m_audioClip_score = Clip("score");
             wp.m_audioClip_victory = Clip("victory");
             wp.m_gameController = gc;

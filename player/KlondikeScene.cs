@@ -165,10 +165,7 @@ namespace Player
             w.vecLabel_time = cols[1];
             w.vecLabel_moves = cols[2];
             w.text_totalcom = Text("WinTotal", c, 0, -130, 540, 50);
-            var group = Node("WinButtons", w.border, 0, -300, 540, 100);
-            w.m_btnGroup = group.AddComponent<BtnGroupScript>();
-            Button("WinNext", group.transform, -130, 0, 220, 80, "Next", () => w.btnCallback(true));
-            Button("WinClose", group.transform, 130, 0, 220, 80, "Close", () => w.btnCallback(false));
+            w.m_btnGroup = WinButtons(w.border, -300, w.btnCallback);
             w.m_audioClip_score = Clip("winscore");
             w.m_audioClip_victory = Clip("winvictory");
             w.m_gameController = gc;

@@ -35,7 +35,7 @@ namespace Player
             var hex = hexImage.gameObject;
             hex.AddComponent<Rigidbody2D>();
             hex.AddComponent<BoxCollider2D>();
-            hex.AddComponent<AudioSource>().clip = Clip("hit");
+            hex.AddComponent<AudioSource>();
             var hexScript = hex.AddComponent<HexagonScript>();
             hexScript.m_pool_particle = sparks;
             hexScript.m_imgInner = Image("inner", hex.transform, 0, 0, 110, 110);
@@ -80,7 +80,7 @@ namespace Player
             var toast = toastImage.gameObject;
             toast.tag = "UI";
             toast.AddComponent<Button>();
-            toast.AddComponent<AudioSource>().clip = Clip("toast");
+            toast.AddComponent<AudioSource>();
             gc.m_toast = toast.AddComponent<ToastScript>();
             gc.m_toast.middleText = Text("message", toast.transform, 0, 0, 760, 120);
             toast.SetActive(false);
@@ -146,7 +146,7 @@ namespace Player
             var panelImage = Image("MainPanel", ui, 0, 0, 1080, 1920, true);
             var panel = panelImage.transform;
             panel.gameObject.tag = "UI";
-            panel.gameObject.AddComponent<AudioSource>().clip = Clip("click");
+            panel.gameObject.AddComponent<AudioSource>();
             var mp = panel.gameObject.AddComponent<MainPanelScript>();
             mp.m_gameController = gc;
             Text("Title", panel, 0, 600, 600, 160, "Six");

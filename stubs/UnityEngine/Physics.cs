@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics, ParticleSystem, audio and AnimationCurve: values are stored, nothing is simulated or heard.
+// Stand-in for Unity's 2D physics, ParticleSystem, audio and AnimationCurve: values the code reads back are stored, nothing is simulated or heard.
 using System;
 
 namespace UnityEngine
@@ -55,9 +55,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_live;
 		float m_duration = 1;
 		[NonSerialized] double m_end = double.MinValue;
-		Color m_startColor = Color.white;
-		Vector3 m_shapeScale = Vector3.one;
-		Burst[] m_bursts = new Burst[0];
 
 		public bool isPlaying { get { return Time.s_time < m_end; } }
 		public bool IsAlive() { return isPlaying; }
@@ -65,36 +62,30 @@ namespace UnityEngine
 		public void Stop() { m_end = double.MinValue; }
 
 		public MainModule main { get { return new MainModule(this); } }
-		public ShapeModule shape { get { return new ShapeModule(this); } }
-		public EmissionModule emission { get { return new EmissionModule(this); } }
+		public ShapeModule shape { get { return new ShapeModule(); } }
+		public EmissionModule emission { get { return new EmissionModule(); } }
 
 		public struct MainModule
 		{
 			readonly ParticleSystem m_ps;
 			internal MainModule(ParticleSystem ps) { m_ps = ps; }
 			public float duration { get { return m_ps.m_duration; } set { m_ps.m_duration = value; } }
-			public Color startColor { get { return m_ps.m_startColor; } set { m_ps.m_startColor = value; } }
+			public Color startColor { set { } }
 		}
 
 		public struct ShapeModule
 		{
-			readonly ParticleSystem m_ps;
-			internal ShapeModule(ParticleSystem ps) { m_ps = ps; }
-			public Vector3 scale { get { return m_ps.m_shapeScale; } set { m_ps.m_shapeScale = value; } }
+			public Vector3 scale { set { } }
 		}
 
 		public struct EmissionModule
 		{
-			readonly ParticleSystem m_ps;
-			internal EmissionModule(ParticleSystem ps) { m_ps = ps; }
-			public void SetBursts(Burst[] bursts) { m_ps.m_bursts = bursts; }
+			public void SetBursts(Burst[] bursts) { }
 		}
 
 		public struct Burst
 		{
-			public float time;
-			public short minCount, maxCount;
-			public Burst(float time, short minCount, short maxCount) { this.time = time; this.minCount = minCount; this.maxCount = maxCount; }
+			public Burst(float time, short minCount, short maxCount) { }
 		}
 	}
 
@@ -102,7 +93,6 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float volume = 1;
 
 		public void Play() { }
@@ -117,13 +107,11 @@ namespace UnityEngine
 
 	public struct Keyframe
 	{
-		public float time, value;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; }
+		public Keyframe(float time, float value) { }
 	}
 
 	public class AnimationCurve
 	{
-		public Keyframe[] keys;
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public AnimationCurve(params Keyframe[] keys) { }
 	}
 }
