@@ -171,10 +171,16 @@ namespace Tests
             Assert.Equal("13c 12h", Col(0));
             Assert.Null(P.Find("BottomMenu"));
             Taps("12h");
+            Run("click MenuCancel", "wait 0.5");
+            Assert.NotNull(P.Find("AutoCom"));
+            Run("click Undo", "wait 0.3");
+            Assert.NotNull(P.Find("New"));
+            Assert.Null(P.Find("AutoCom"));
+            Taps("12h");
             Assert.Equal("The cards are in order. Finish the game automatically?", Label("MenuTitleText"));
             Run("click Auto-complete", "wait 3");
             Assert.NotNull(P.Find("WinningEffect"));
-            Assert.Equal("108", Label("Moves"));
+            Assert.Equal("110", Label("Moves"));
         }
 
         [Fact]

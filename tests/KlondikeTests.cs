@@ -268,11 +268,16 @@ namespace Tests
         public void AutoCompleteFinishesAndTheWinCountsInTheLeastDrawMode()
         {
             Load("c10 d10 h10 s10", "", "11h", "13c 12c 11c|13d 12d 11d|13h 12h|13s 12s 11s|||", 777, "100", 3);
+            Run("tap 11c", "wait 0.5", "click MenuCancel", "wait 0.5");
+            Assert.NotNull(P.Find("AutoCom"));
+            Run("click Undo", "wait 0.5");
+            Assert.NotNull(P.Find("NewGame"));
+            Assert.Null(P.Find("AutoCom"));
             Run("tap 11c", "wait 0.5");
             Assert.Equal("The cards are in order. Finish the game automatically?", Label("MenuTitleText"));
             Run("click Auto-complete", "wait 4");
             Assert.Equal(Suit('h', 13), Pile("Foundation2"));
-            Assert.Equal("220", Label("Score"));
+            Assert.Equal("215", Label("Score"));
             Run("wait 7", "tap 320 600", "wait 5");
             Assert.Equal("Deal #777", Label("WinCode"));
             Assert.Equal("(Draw one)", Label("WinDraw"));

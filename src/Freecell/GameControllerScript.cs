@@ -1331,8 +1331,8 @@ namespace Freecell
 
                 moveAndFreeSelCards();
 
-                // Auto-complete is offered once per game, when every column with two or more cards
-                // is a single valid run.
+                // Auto-complete is offered when every column with two or more cards is a single
+                // valid run, and again after an undo has broken that order.
                 checkAutoCom();
 
                 refreshStatusMenu();
@@ -1354,7 +1354,7 @@ namespace Freecell
                 }
                 if (show)
                 {
-                    m_autoComHasChecked = true; // 一局只出现一次
+                    m_autoComHasChecked = true; // 撤销后会再次出现
 
                     var titles = new List<string>();
                     titles.Add(Global.getInstance().getString("AutoCom"));
@@ -1939,6 +1939,7 @@ namespace Freecell
             if (m_moves.Count > 0 && m_state == eState.State_Playing && !m_rollBackRestrictor)
             {
                 m_isFromCellToCell = false;
+                m_autoComHasChecked = false;
                 bool isScoreMinus = false;
                 // Limits undo to once per frame, because Update clears this flag at the start of
                 // each frame.

@@ -1145,8 +1145,8 @@ namespace Klondike
 
 		void checkAutoCom()
 		{
-			// The auto-complete offer appears once per game, as soon as no tableau card is face
-			// down.
+			// The auto-complete offer appears as soon as no tableau card is face down, and again
+			// after an undo has turned one back.
 			if (!m_autoComHasChecked) 
 			{
 				bool canAllFlip = true;
@@ -1439,6 +1439,7 @@ namespace Klondike
 			if (m_moves.Count > 0 && m_state == eState.State_Playing && !m_rollBackRestrictor) 
 			{
 				m_isFromFoundationToFoundation = false;
+				m_autoComHasChecked = false;
 				m_rollBackRestrictor = true;
 				m_audioSource.PlayOneShot (m_audioClip_undo);
 				m_scoreTimer = 0f;
