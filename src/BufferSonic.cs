@@ -204,7 +204,7 @@ public class BufferSonic
 			string path = Application.persistentDataPath + "/";
 			for (int i=0; i<s.Length-1; i++) 
 			{
-				path += s[i];
+				path += s[i] + "/";
 				if(!Directory.Exists(path))
 				{
 					Directory.CreateDirectory(path);

@@ -48,6 +48,8 @@ public class ModalPanelScript : MonoBehaviour {
     /// does, with no button name.
     /// </summary>
     private void easeOut() {
+        // A second press during the shrink restarts it, so over runs once.
+        border.DOKill();
         background.color = new Color(Color.black.r, Color.black.g, Color.black.b, 0.78431374f);
         background.DOFade(0, 0.2f);
         border.DOScale(0, 0.2f).OnComplete(()=> {

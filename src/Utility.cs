@@ -37,7 +37,7 @@ public static class Utility {
     public static Rect boundingRect(this RectTransform trans){
         Vector2 size = trans.rect.size;
         Vector2 pivot = trans.pivot;
-        return new Rect(trans.localPosition.x - size.x * pivot.x, trans.localPosition.y - size.y * (1 - pivot.y), size.x, size.y);
+        return new Rect(trans.localPosition.x - size.x * pivot.x, trans.localPosition.y - size.y * pivot.y, size.x, size.y);
     }
 
 	public static int randomInt (int min, int max){

@@ -42,6 +42,7 @@ namespace Tests
         }
 
         string ToastText() { return P.Find("Toast").GetComponentInChildren<Text>().text; }
+        static long GamesPlayed() { var b = new BufferSonic(); b.Load("statistics.adv"); return b.ReadLong(); }
         static string Key(Vector3 v) { return Math.Round(v.x) + "," + Math.Round(v.y); }
         string At(string name) { return Key(P.Find(name).transform.localPosition); }
         static IEnumerable<string> Cards() { return "cdhs".SelectMany(s => Enumerable.Range(1, 13).Select(r => r + s.ToString())); }
@@ -212,7 +213,11 @@ namespace Tests
         {
             Fc(1);
             Taps("9c");
-            Run("click New", "wait 0.5", "click Replay", "wait 3");
+            Run("click New", "wait 0.5");
+            string menu = At("MenuBottom");
+            long played = GamesPlayed();
+            Run("click Replay", "click Replay", "wait 3");
+            Assert.Equal(played + 1, GamesPlayed());
             Assert.Equal("1", Label("GameCode"));
             Assert.Equal("0", Label("Moves"));
             Assert.EndsWith("9c", Col(1));
@@ -230,6 +235,9 @@ namespace Tests
                 Assert.NotNull(P.Find("InputPanel"));
                 Run("click InputCancel", "wait 4.5");
             }
+            Run("click New", "wait 0.1", "key escape", "wait 1", "click New", "wait 0.5");
+            Assert.Equal(menu, At("MenuBottom"));
+            Run("key escape", "wait 1");
             Run("click New", "wait 0.5", "click Daily challenges (new)", "wait 1");
             Assert.NotNull(P.Find("DailyPanel"));
         }
@@ -242,6 +250,9 @@ namespace Tests
             Run("click Settings", "wait 0.5", "click LeftHand", "click Sound");
             Assert.True(P.Find("Foundation0").transform.localPosition.x > 0);
             Assert.Equal(At("FreeCell0"), At("9c"));
+            Run("key escape", "wait 0.5", "drag 9c 8s", "wait 0.5");
+            Assert.Equal(At("FreeCell0"), At("9c"));
+            Run("click Settings", "wait 0.5");
             Assert.Equal(0f, AudioListener.volume);
             Assert.Equal(0f, P.Find("Volume").GetComponent<Slider>().value);
             Run("set Volume 0.5", "set TableBg 2");
@@ -324,7 +335,8 @@ namespace Tests
             items[0].mCom_Total = items[1].mCom_Total = 1;
             Run("click DailyPlay0", "wait 0.5");
             Assert.Equal("A deal is in progress. Leave it and play this goal's deal?", Label("ModalText"));
-            Run("click Redeal", "wait 3");
+            Run("click Redeal", "click Redeal", "wait 3");
+            Assert.Equal(1, GamesPlayed());
             Assert.Equal("1", Label("GameCode"));
             Run("tap Table");
             WinAndContinue();
@@ -449,6 +461,12 @@ namespace Tests
             Assert.NotEqual("1", Label("GameCode"));
             Assert.Equal(7, Col(0).Split(' ').Length);
             Assert.Equal("2|1 (50 %)|1|202500|0:04|0:04|0:04|2|2|1|1", string.Join("|", Enumerable.Range(0, 11).Select(i => Label("Stat" + i))));
+            Run("key escape", "wait 0.5", "tap Table", "click TestWin", "wait 1");
+            for (int i = 0; i < 4; ++i)
+            {
+                Run("wait 0.15");
+                Assert.Equal(1f, P.Find("WinLabel").GetComponent<Text>().color.a);
+            }
         }
 
         void DailyWithoutUndo(bool undo)

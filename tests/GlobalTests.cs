@@ -156,5 +156,17 @@ namespace Tests
             Assert.DoesNotContain("HowToPlayContent", freecell + klondike);
             Assert.Equal("NoSuchKey", Global.getInstance().getString("NoSuchKey"));
         }
+
+        [Fact]
+        public void ASaveUnderTwoFoldersCreatesEachOfThem()
+        {
+            Start("Freecell");
+            var b = new BufferSonic();
+            b.WriteInt(7);
+            b.Save("a/b/c.adv");
+            var read = new BufferSonic();
+            read.Load("a/b/c.adv");
+            Assert.Equal(7, read.ReadInt());
+        }
     }
 }

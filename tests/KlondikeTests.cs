@@ -28,7 +28,7 @@ namespace Tests
 
         // Starts on a saved game: the foundations ("c2 d2 h0 s0": the first cards of a suit), the waste, the stock
         // (top last; the cards placed nowhere else lie under it) and the seven columns ("|" between them).
-        void Load(string found, string waste, string stock, string cols, int code = 777, string score = "100", int least = 1)
+        void Load(string found, string waste, string stock, string cols, int code = 777, string score = "100", int least = 1, string moves = "50")
         {
             Application.persistentDataPath = Path.Combine(Data, "Klondike");
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -44,7 +44,7 @@ namespace Tests
             b.WriteInt(code);
             b.WriteString(score);
             b.WriteInt(100);
-            b.WriteString("50");
+            b.WriteString(moves);
             b.WriteInt(least);
             b.WriteStringVector(new List<string>());
             b.Save("save.adv");
@@ -223,7 +223,9 @@ namespace Tests
         public void UndoOfAColumnMoveRestoresTheUncoveredFace()
         {
             Load("c2 d2 h0 s0", "6h", "", Moves);
-            Run("tap 3c", "wait 0.5", "tap 8h", "wait 0.5");
+            Run("tap 3c", "wait 0.5");
+            Assert.Equal(0f, P.Find("9s").transform.eulerAngles.y, 3);
+            Run("tap 8h", "wait 0.5");
             Assert.Equal("9s 8h", Col(0));
             Assert.Equal("115", Label("Score"));
             Run("click Undo", "wait 0.6");
@@ -233,6 +235,9 @@ namespace Tests
             Assert.Equal("9s# 3c", Col(0));
             Assert.Equal("1c 2c", Pile("Foundation0"));
             Assert.Equal("95", Label("Score"));
+            Run("tap 3c", "wait 0.3", "click Undo", "wait 0.6");
+            Assert.Equal("9s# 3c", Col(0));
+            Assert.Equal(0f, P.Find("9s").transform.eulerAngles.y, 3);
         }
 
         [Fact]
@@ -303,6 +308,19 @@ namespace Tests
         }
 
         [Fact]
+        public void RecordCheckWaitsForTheWholeMovesCount()
+        {
+            Load("c13 d13 h13 s12", "", "", "13s||||||", 3, "100", 1, "199");
+            var b = new BufferSonic();
+            b.WriteInt(1);
+            b.WriteIntVector(new List<int> { 3, 99999, 0, 180, 1 });
+            b.Save(Global.getInstance().getRecordFileNameByCode(3, 1));
+            Run("tap 13s", "wait 0.5", "click MenuCancel", "wait 7", "tap 320 600", "wait 4");
+            Assert.Equal("200", Label("WinMoves"));
+            Assert.Equal("0", Label("WinBestMoves"));
+        }
+
+        [Fact]
         public void NewGameMenuReplaysSelectsOrDealsAtRandom()
         {
             Kl();
@@ -344,7 +362,7 @@ namespace Tests
         [Fact]
         public void SettingsRowSetsLayoutDrawSoundBackgroundAndHintDelay()
         {
-            Kl();
+            Load("c2 d2 h0 s0", "6h", "", Moves);
             Settings("click LeftHand", "click DrawThree", "click Sound");
             Assert.True(At("Foundation0").x > 0 && At("Stock").x < 0);
             Assert.Equal(3, Global.getInstance().drawCardsOnce);
@@ -362,6 +380,8 @@ namespace Tests
             Run("wait 0.5");
             Assert.True(At("Foundation0").x > 0);
             Assert.Equal("TableBg2", P.Find("CardPanel").GetComponent<Image>().sprite.name);
+            Run("drag 2c 8h", "wait 0.5");
+            Assert.Equal("1c 2c", Pile("Foundation0"));
         }
 
         [Fact]

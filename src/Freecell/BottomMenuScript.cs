@@ -141,6 +141,13 @@ namespace Freecell
 
 		private void easeOut()
 		{
+			// A slide still running is finished first, so the resting position is read after it.
+			// If that slide was the slide-out, the menu has already closed.
+			bottom.DOKill(true);
+			if (!gameObject.activeSelf)
+			{
+				return;
+			}
 			background.color = new Color(Color.black.r, Color.black.g, Color.black.b, 0.7843137f);
 			background.DOFade(0, 0.2f);
 

@@ -329,7 +329,7 @@ namespace Freecell
 			if (!DOTween.IsTweening (transform)) {
 				mAudioSource.Play ();
 
-				transform.rotation.Set (0f, 0, 0, 0);
+				transform.eulerAngles = Vector3.zero;
 				transform.DORotate (new Vector3 (180f, 0f, 0f), 0.8f, RotateMode.Fast)
 					.SetRelative ()
 						.SetEase (Ease.Linear)

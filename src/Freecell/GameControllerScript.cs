@@ -651,6 +651,7 @@ namespace Freecell
                     foreach (var item in fd)
                     {
                         item.trans.localPosition = trans.localPosition;
+                        item.tarPos = trans.localPosition;
                     }
                 }
 
@@ -661,6 +662,7 @@ namespace Freecell
                     if (fc != null)
                     {
                         fc.trans.localPosition = m_transform_freecells[i].localPosition;
+                        fc.tarPos = fc.trans.localPosition;
                     }
                 }
             }

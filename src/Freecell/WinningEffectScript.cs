@@ -36,9 +36,9 @@ namespace Freecell
             int index = 0;
 			for (int i = 0; i < 3; ++i)
 			{
-				// Integer Random.Range excludes its upper bound, so index lies in 0..Length-2. Up
+				// Integer Random.Range excludes its upper bound, so index lies in 0..Length-1. Up
 				// to three tries avoid repeating the previous pick; after that a repeat is kept.
-				index = Random.Range(0, pars.Length - 1);
+				index = Random.Range(0, pars.Length);
 				if (index != preIndex)
 				{
 					break;
@@ -62,7 +62,10 @@ namespace Freecell
         {
             gameObject.SetActive(true);
             
+            winningLabel.SetActive(true);
             Text label = winningLabel.GetComponent<Text>();
+            // Stops the looping fade that showContinue started on an earlier win.
+            label.DOKill();
             label.text = Global.getInstance().getString("Win");
             label.color = new Color(label.color.r, label.color.g, label.color.b, 1);
             label.transform.localScale = new Vector2(0, 0);
@@ -118,6 +121,7 @@ namespace Freecell
             
             // Stopping by name works because the coroutine was started by name.
             StopCoroutine("blinkCouroutine");
+            CancelInvoke("blinkLabel");
             winningLabel.SetActive(true);
             
             Text label = winningLabel.GetComponent<Text>();
@@ -128,7 +132,7 @@ namespace Freecell
             Sequence s = DOTween.Sequence();
             s.Append(label.DOFade(0, 0.4f).SetEase(Ease.OutSine));
             s.Append(label.DOFade(1, 0.4f).SetEase(Ease.OutSine));
-            s.SetLoops(-1);
+            s.SetLoops(-1).SetTarget(label);
         }
     }
 

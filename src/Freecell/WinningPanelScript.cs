@@ -137,8 +137,8 @@ namespace Freecell
                     }
                     text4.text = curMoves.ToString();
                 }
-                // Runs once, after the tally window. The time label is snapped to the final value
-                // because truncated steps can stop short.
+                // Runs once, after the tally window. The time and moves labels are snapped to the
+                // final values because truncated steps can stop short.
                 if (m_dt > 2.5f && !m_checked)
                 {
                     m_checked = true;
@@ -187,6 +187,11 @@ namespace Freecell
                     {
                         Text text10 = vecLabel_moves[0];
                         int curMoves2 = int.Parse(text10.text);
+                        if (m_moves > curMoves2)
+                        {
+                            curMoves2 = m_moves;
+                            text10.text = curMoves2.ToString();
+                        }
                         Text text11 = vecLabel_moves[1];
                         int preMoves = m_preRecord[3];
                         if (curMoves2 < preMoves || preMoves < 0)
@@ -414,7 +419,7 @@ namespace Freecell
                         records.Add(record);
                         if (record[0] == code)
                         {
-                            recordIndex = i;
+                            recordIndex = records.Count - 1;
                         }
                     }
                 }

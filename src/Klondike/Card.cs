@@ -98,14 +98,14 @@ namespace Klondike {
 				if(isShow != isBehind) {
 					// Stops an unfinished flip so two rotations never stack on the same transform.
 					this.trans.DOKill();
-					this.trans.rotation.Set(0.0f, 0.0f, 0.0f, 0.0f);
+					this.trans.eulerAngles = Vector3.zero;
 					if(isShow) {
 						if(bAnim) {
 							// Turn 90 degrees edge-on, swap the back visibility while the face is
-							// invisible, then finish the turn.
+							// invisible, then turn back flat.
 							trans.DORotate(new Vector3(0.0f, 90.0f, 0.0f), 0.2f).SetRelative().SetEase(Ease.Linear).OnComplete(() => {
 								trans_cardB.gameObject.SetActive(false);
-								trans.DORotate(new Vector3(0.0f, 0.0f, 0.0f), 0.2f).SetRelative().SetEase(Ease.Linear);
+								trans.DORotate(new Vector3(0.0f, -90.0f, 0.0f), 0.2f).SetRelative().SetEase(Ease.Linear);
 							});
 						}
 						else {
@@ -116,7 +116,7 @@ namespace Klondike {
 						if(bAnim) {
 							trans.DORotate(new Vector3(0.0f, -90.0f, 0.0f), 0.2f).SetRelative().SetEase(Ease.Linear).OnComplete(() => {
 								trans_cardB.gameObject.SetActive(true);
-								trans.DORotate(new Vector3(0.0f, 0.0f, 0.0f), 0.2f).SetRelative().SetEase(Ease.Linear);
+								trans.DORotate(new Vector3(0.0f, 90.0f, 0.0f), 0.2f).SetRelative().SetEase(Ease.Linear);
 							});
 						}
 						else {

@@ -576,6 +576,7 @@ namespace Klondike
 					foreach (Card c in m_foundations[i]) 
 					{
 						c.trans.localPosition = foundation.localPosition;
+						c.tarPos = foundation.localPosition;
 					}
 				}
 				m_transform_stock.localPosition = new Vector2 (-m_transform_stock.localPosition.x, m_transform_stock.localPosition.y);

@@ -155,6 +155,12 @@ public class WinningPanelScript : MonoBehaviour {
 				{
 					Text textMoves = vecLabel_moves[0];
 					int num1 = int.Parse(textMoves.text);
+					// The moves counter is snapped the same way.
+					if(m_moves > num1)
+					{
+						num1 = m_moves;
+						textMoves.text = num1.ToString();
+					}
 					Text textBest = vecLabel_moves[1];
 					int num2 = m_preRecord[3];
 					if(num1 < num2 || num2 < 0)
@@ -385,7 +391,7 @@ public class WinningPanelScript : MonoBehaviour {
 					recordAll.Add(record);
 					if(record[0] == code)
 					{
-						ind = i;
+						ind = recordAll.Count - 1;
 					}
 				}
 			}

@@ -220,7 +220,7 @@ namespace Six
                 }
             });
             // The popup fades during the second half of its 1.6 second flight.
-            availBSText.DOFade(0, 1.0f).SetDelay(1.0f);
+            availBSText.DOFade(0, 0.8f).SetDelay(0.8f);
         }
 
         private void LateUpdate() {
