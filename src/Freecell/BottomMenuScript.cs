@@ -69,9 +69,8 @@ namespace Freecell
 			if (isSettings)
 			{
 				settingsBtn.transform.localPosition = new Vector2(settingsBtn.transform.localPosition.x, itemHeightY);
-				RectTransform bt;
-				bt= (RectTransform)settingsBtn.transform;
-				itemHeightY += bt.rect.height + 2;
+				RectTransform settingsRect = (RectTransform)settingsBtn.transform;
+				itemHeightY += settingsRect.rect.height + 2;
 			}
 
 
@@ -169,9 +168,9 @@ namespace Freecell
                 myCallback(mBtnName);
             }
 
-			foreach (var otherButton in listOtherBtns)
+			foreach (var otherBtn in listOtherBtns)
 			{
-				Destroy(otherButton);
+				Destroy(otherBtn);
 			}
 			listOtherBtns.Clear();
 
