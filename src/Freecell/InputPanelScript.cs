@@ -46,14 +46,14 @@ namespace Freecell
         {
             // Removing works with a new delegate because delegates compare equal on target and
             // method; it must match the one added in show().
-            Utility.myEscapeCallbacks.Remove(new Utility.EscapeKeyCallback(cancel));
+            Utility.myEscapeCallbacks.Remove(cancel);
             this.gameObject.SetActive(false);
         }
 
         public void show()
         {
             this.gameObject.SetActive(true);
-            Utility.myEscapeCallbacks.Add(new Utility.EscapeKeyCallback(cancel));
+            Utility.myEscapeCallbacks.Add(cancel);
         }
     }
 }
