@@ -30,22 +30,22 @@ namespace Freecell
         public void sfxToggle( bool isOn )
         {
             // Switching sound on restores full volume, not the slider's previous level.
-            float fV = isOn ? 1 : 0;
-            mSlider_sfx.value = fV;
+            float target = isOn ? 1 : 0;
+            mSlider_sfx.value = target;
 
-            PlayerPrefs.SetFloat("Sfx", fV);
-            AudioListener.volume = fV;
+            PlayerPrefs.SetFloat("Sfx", target);
+            AudioListener.volume = target;
 
         }
 
         public void sfxSlider( float value )
         {
-            float fV = value;
-            mToggle_sfx.isOn = fV > 0;
-            mSlider_sfx.value = fV;
+            float target = value;
+            mToggle_sfx.isOn = target > 0;
+            mSlider_sfx.value = target;
             
-            PlayerPrefs.SetFloat("Sfx", fV);
-            AudioListener.volume = fV;
+            PlayerPrefs.SetFloat("Sfx", target);
+            AudioListener.volume = target;
 
         }
 
