@@ -94,8 +94,8 @@ namespace Klondike {
 			if(null != this.trans && null != this.trans_cardB) {
 				// Card is showing its front exactly when the back child is hidden, so a flip to
 				// the side already shown is skipped.
-				bool isBehind = !this.trans_cardB.gameObject.activeSelf;
-				if(isShow != isBehind) {
+				bool showsFront = !this.trans_cardB.gameObject.activeSelf;
+				if(isShow != showsFront) {
 					// Stops an unfinished flip so two rotations never stack on the same transform.
 					this.trans.DOKill();
 					this.trans.eulerAngles = Vector3.zero;
