@@ -13,11 +13,11 @@ namespace Klondike {
 		}
 
 		public void comfirm() {
-			int co;
+			int code;
 			// Accepts only game numbers 1 to 1000000, the same range offered at random when the
 			// panel opens.
-			if (int.TryParse(this.inputField.text, out co) && co > 0 && co <= 1000000) {
-				Global.getInstance().m_gameCode = co;
+			if (int.TryParse(this.inputField.text, out code) && code > 0 && code <= 1000000) {
+				Global.getInstance().m_gameCode = code;
 				this.m_gameController.reset();
 				this.cancel();
 			}
