@@ -22,7 +22,7 @@ namespace Klondike {
 			// While the bar is still animating, further amounts wait in a queue and are replayed
 			// one at a time by checkHide.
 			if (!level.isAddingExp) {
-				RectTransform mm = (RectTransform)transform;
+				RectTransform mRect = (RectTransform)transform;
 				this.level.refreshUI();
 				this.level.isAddingExp = true;
 				this.transform.DOKill(false);
@@ -31,7 +31,7 @@ namespace Klondike {
 				if(this.transform.localPosition.y == this.oriPos.y) {
 					this.mAudioSource.Play();
 				}
-				this.transform.DOLocalMoveY(this.oriPos.y - mm.rect.height, 1.0f).SetEase(Ease.OutSine).OnComplete(() => {
+				this.transform.DOLocalMoveY(this.oriPos.y - mRect.rect.height, 1.0f).SetEase(Ease.OutSine).OnComplete(() => {
 					this.level.addExp(addexp);
 				});
 				this.CancelInvoke("checkHide");
