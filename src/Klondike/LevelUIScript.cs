@@ -64,7 +64,7 @@ namespace Klondike {
 		/// </summary>
 		private void refreshValues(int exp) {
 			this.lv = 1;
-			bool callbreak = false;
+			bool over = false;
 
 			while(true) {				
 				if(this.lv < 10) {
@@ -76,7 +76,7 @@ namespace Klondike {
 				}
 				// Runs one more pass after the last level is found so levelUpExp matches the final
 				// level, not the one before.
-				if(callbreak) {
+				if(over) {
 					break;
 				}
 				curExp = exp;
@@ -85,7 +85,7 @@ namespace Klondike {
 				if (exp >= 0) {
 					this.lv++;
 				} else {
-					callbreak = true;
+					over = true;
 				}
 			}
 
@@ -170,10 +170,10 @@ namespace Klondike {
 			this.mAudioSource_levelUp.Play();
 			this.text_lv.text = string.Format("Lv. {0}", lv);
 
-			string desigsname = Global.getInstance().getString(this.getLvName(lv));
+			string curDesignationName = Global.getInstance().getString(this.getLvName(lv));
 			// The title only pulses when the level crosses into a new title.
-			if (!this.text_designation.text.Equals(desigsname)) {
-				this.text_designation.text = desigsname;
+			if (!this.text_designation.text.Equals(curDesignationName)) {
+				this.text_designation.text = curDesignationName;
 				Sequence mySequence = DOTween.Sequence();
 				mySequence.Append(this.text_designation.transform.DOScale(1.5f, 1.3f).SetEase(Ease.OutSine));
 				mySequence.Append(this.text_designation.transform.DOScale(1.0f, 1.0f).SetEase(Ease.InSine));
