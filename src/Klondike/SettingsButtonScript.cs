@@ -31,27 +31,27 @@ namespace Klondike {
 			int bgIndex = PlayerPrefs.GetInt("TableBg", 0);
 			this.mDropdown_tableBg.value = bgIndex;
 
-			int hintDelay = 0;
+			int hintIndex = 0;
 			// Maps stored seconds to dropdown index; any other value, including 20, shows the last
 			// option.
 			switch (Global.getInstance().hintDelay) {
 				case 0:
-					hintDelay = 0;
+					hintIndex = 0;
 					break;
 				case 2:
-					hintDelay = 1;
+					hintIndex = 1;
 					break;
 				case 5:
-					hintDelay = 2;
+					hintIndex = 2;
 					break;
 				case 10:
-					hintDelay = 3;
+					hintIndex = 3;
 					break;
 				default:
-					hintDelay = 4;
+					hintIndex = 4;
 					break;
 			}
-			this.mDropdown_hint.value = hintDelay;
+			this.mDropdown_hint.value = hintIndex;
 			// Rewrites option captions in the current language each time the panel opens; a
 			// dropdown with more than five options leaves extra ones empty.
 			for (int i = 0; i< this.mDropdown_hint.options.Count; i++) {
