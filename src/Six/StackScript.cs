@@ -30,11 +30,11 @@ namespace Six
 			Global.getInstance().blockColorInc();
 
 			// random init rotation
-			bool b1 = Utility.randomInt(0, 100) < 50;
-			bool b2 = Utility.randomInt(0, 100) < 50;
-			bool b3 = Utility.randomInt(0, 100) < 50;
+			bool flipX = Utility.randomInt(0, 100) < 50;
+			bool flipY = Utility.randomInt(0, 100) < 50;
+			bool flipZ = Utility.randomInt(0, 100) < 50;
 			// Each axis is flipped by 180 degrees with roughly even odds.
-			transform.localEulerAngles = new Vector3(b1? 180: 0, b2? 180: 0, b3? 180: 0);
+			transform.localEulerAngles = new Vector3(flipX? 180: 0, flipY? 180: 0, flipZ? 180: 0);
 		}
 
 		// Update is called once per frame
