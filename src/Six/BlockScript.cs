@@ -35,7 +35,7 @@ namespace Six
         /// camera.
         /// </summary>
         public bool isScreenPosHit(Vector2 screenPos) {
-            Vector2 worldPos = (Vector2)Camera.main.ScreenToWorldPoint(screenPos);
+            Vector2 worldPos = Camera.main.ScreenToWorldPoint(screenPos);
             return m_collider.OverlapPoint(worldPos);
         }
         public void setColor(Color innerCl) {
@@ -77,7 +77,7 @@ namespace Six
             // One particle per 512 square pixels, e.g. 128 x 128 gives 32, burst 32 to 64; a cast
             // to short overflows for very large blocks.
             short count = (short)(m_rectTrans.rect.width * m_rectTrans.rect.height / 512f);
-            emissionModule.SetBursts(new ParticleSystem.Burst[1] { new ParticleSystem.Burst(0f, count, (short)(count * 2)) });
+            emissionModule.SetBursts(new ParticleSystem.Burst[] { new ParticleSystem.Burst(0f, count, (short)(count * 2)) });
             ps.Play();
         }
     }
