@@ -185,14 +185,14 @@ namespace Six
         }
 
         private Transform genAStack() {
-            Transform stack = Transform.Instantiate(m_stacks[Utility.randomInt(0, m_stacks.Length - 1)], m_canvasPhysics) as Transform;
+            Transform stack = Transform.Instantiate(m_stacks[Utility.randomInt(0, m_stacks.Length - 1)], m_canvasPhysics);
             StackScript stackScript = stack.GetComponent<StackScript>();
             m_blocks.AddRange(stackScript.m_blocks);
             m_dashLineIndex++;
             return stack;
         }
         private Transform genADashLine() {
-            Transform dashLine = Transform.Instantiate(m_dash_line, m_canvasBg) as Transform;
+            Transform dashLine = Transform.Instantiate(m_dash_line, m_canvasBg);
             // The line goes at the edge's height, turned from physics-canvas space to world space.
             Vector2 localPos = new Vector2(m_topDash.localPosition.x, m_edge.points[0].y);
             Vector2 worldPos = m_canvasPhysics.TransformPoint(localPos);
@@ -206,21 +206,21 @@ namespace Six
 
         private void addScore(int score, Vector2 position) {
             m_score += score;
-            Transform availBS = m_pool_score.getPooledObject();
-            Text availBSText = availBS.GetComponent<Text>();
-            availBSText.text = "+" + score.ToString();
-            availBS.gameObject.SetActive(true);
+            Transform scorePopup = m_pool_score.getPooledObject();
+            Text scorePopupText = scorePopup.GetComponent<Text>();
+            scorePopupText.text = "+" + score.ToString();
+            scorePopup.gameObject.SetActive(true);
 
-            availBSText.color = new Color(availBSText.color.r, availBSText.color.g, availBSText.color.b, 0.8f);
-            availBS.position = position;
+            scorePopupText.color = new Color(scorePopupText.color.r, scorePopupText.color.g, scorePopupText.color.b, 0.8f);
+            scorePopup.position = position;
             // Flies the popup to the score label; after game over it stays visible.
-            availBS.DOLocalMove(m_text_score.transform.localPosition + new Vector3(2, 0, 0), 1.6f).OnComplete(()=> {
+            scorePopup.DOLocalMove(m_text_score.transform.localPosition + new Vector3(2, 0, 0), 1.6f).OnComplete(()=> {
                 if (!m_isGameOver) {
-                    availBS.gameObject.SetActive(false);
+                    scorePopup.gameObject.SetActive(false);
                 }
             });
             // The popup fades during the second half of its 1.6 second flight.
-            availBSText.DOFade(0, 0.8f).SetDelay(0.8f);
+            scorePopupText.DOFade(0, 0.8f).SetDelay(0.8f);
         }
 
         private void LateUpdate() {
