@@ -76,10 +76,10 @@ namespace Six
 				m_listCols.Add(col);
 
 				// collision sound
-				float vol = m_rigidBody.velocity.magnitude;
+				float speed = m_rigidBody.velocity.magnitude;
 				// Volume is speed / 2, clamped to 0.1 to 1. For example, speed 1 gives 0.5, speed
 				// 5 gives 1, and speed 0.1 gives 0.1.
-				float percent = vol / 2f;
+				float percent = speed / 2f;
 				if (percent > 1f)
 				{
 					percent = 1f;
