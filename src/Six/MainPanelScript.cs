@@ -30,8 +30,7 @@ namespace Six
 			// An out-of-range stored index leaves every hex toggle unchanged.
 			if (hex >=0 && hex < mToggle_hexs.Length)
 			{
-				Toggle t = mToggle_hexs[hex];
-				t.isOn = true;
+				mToggle_hexs[hex].isOn = true;
 			}
 		}
 
