@@ -27,16 +27,16 @@ public class BtnGroupScript : MonoBehaviour
 	/// </summary>
 	public bool isAllEnabled()
 	{
-		bool b = true;
+		bool allEnabled = true;
 		Button[] buttons = GetComponentsInChildren<Button> ();
 		foreach(Button button in buttons)
 		{
 			if(!button.IsInteractable())
 			{
-				b = false;
+				allEnabled = false;
 				break;
 			}
 		}
-		return b;
+		return allEnabled;
 	}
 }
