@@ -27,7 +27,7 @@ public class FreeCellDealer
 						{
 								// A card packs its rank 0 to 12 in the low four bits and its suit
 								// 0 to 3 in bits 4 and 5.
-								m_cards[i++] = (int)(v) | (s << 4);
+								m_cards[i++] = v | (s << 4);
 						}
 				}
 		}
@@ -64,8 +64,8 @@ public class FreeCellDealer
 				// The deck is listed from the last index down.
 				for (int i = 51; i >=0; i--) 
 				{
-						str += "A23456789TJQK"[(int)((m_cards[i] & 15))].ToString();
-						str += "CDHS"[(int)((m_cards[i] >> 4))].ToString();
+						str += "A23456789TJQK"[m_cards[i] & 15].ToString();
+						str += "CDHS"[m_cards[i] >> 4].ToString();
 						str += " ";
             
 						++iInOneLine;
