@@ -16,22 +16,22 @@ public static class Utility {
 	}
 
     public static Rect unionRect(Rect rc1, Rect rc2){
-        float xMin = rc1.xMin, xMax = rc1.xMax, yMax = rc1.yMax, yMin = rc1.yMin;
+        float xMin1 = rc1.xMin, xMax1 = rc1.xMax, yMax1 = rc1.yMax, yMin1 = rc1.yMin;
         // A negative width or height gives xMax below xMin, so each edge pair is put in order
         // before merging.
-        if (xMax < xMin) swap<float>(ref xMax, ref xMin);
-        if (yMax < yMin) swap<float>(ref yMax, ref yMin);
-
-        float xMin1 = rc2.xMin, xMax1 = rc2.xMax, yMax1 = rc2.yMax, yMin1 = rc2.yMin;        
         if (xMax1 < xMin1) swap<float>(ref xMax1, ref xMin1);
         if (yMax1 < yMin1) swap<float>(ref yMax1, ref yMin1);
 
-        float x = Math.Min(xMin, xMin1);
-        float xMax2 = Math.Max(xMax, xMax1);
-        float yMax2 = Math.Max(yMax, yMax1);
-        float yMin2 = Math.Min(yMin, yMin1);
+        float xMin2 = rc2.xMin, xMax2 = rc2.xMax, yMax2 = rc2.yMax, yMin2 = rc2.yMin;        
+        if (xMax2 < xMin2) swap<float>(ref xMax2, ref xMin2);
+        if (yMax2 < yMin2) swap<float>(ref yMax2, ref yMin2);
+
+        float xMin = Math.Min(xMin1, xMin2);
+        float xMax = Math.Max(xMax1, xMax2);
+        float yMax = Math.Max(yMax1, yMax2);
+        float yMin = Math.Min(yMin1, yMin2);
         // Example: (0,0,2,2) and (3,1,-1,4) give (0,0,3,5).
-        return new Rect(x, yMin2, xMax2 - x, yMax2 - yMin2);
+        return new Rect(xMin, yMin, xMax - xMin, yMax - yMin);
     }
 
     public static Rect boundingRect(this RectTransform trans){
