@@ -54,9 +54,9 @@ namespace Freecell
 		void checkDailyItem()
 		{
 			if (mDailyItem == null) {
-				List<DailyItem> daillyItems = Global.getInstance ().mDailyItems;
-				if (mItemIndex < daillyItems.Count) {
-					mDailyItem = daillyItems [mItemIndex];
+				List<DailyItem> dailyItems = Global.getInstance ().mDailyItems;
+				if (mItemIndex < dailyItems.Count) {
+					mDailyItem = dailyItems [mItemIndex];
 				}
 			}
 		}
@@ -77,40 +77,40 @@ namespace Freecell
 			if (mDailyItem.mEDIT == DailyItem.eDailyItemType.EDIT_WinSpecific
 				|| mDailyItem.mEDIT == DailyItem.eDailyItemType.EDIT_WinRandom) {
 				
-				bool timeCondSatisfied = true;
+				bool conditionSatisfied = true;
 
 				if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_Time) {
 					if (timeUsed > mDailyItem.mCT_para) {
-						timeCondSatisfied = false;
+						conditionSatisfied = false;
 					}
 				} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_Move) {
 					if (moves > mDailyItem.mCT_para) {
-						timeCondSatisfied = false;
+						conditionSatisfied = false;
 					}
 				} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_WithoutUndo) {
 					if (Global.getInstance().m_undoUsedPerLevel > 0) {
-						timeCondSatisfied = false;
+						conditionSatisfied = false;
 					}
 				} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_CardsAtATime) {
 					if (Global.getInstance().m_cardsAtATimePerLevel > mDailyItem.mCT_para) {
-						timeCondSatisfied = false;
+						conditionSatisfied = false;
 					}
 				}
 
-				if (timeCondSatisfied) {
+				if (conditionSatisfied) {
 
 					if (mDailyItem.mCom == false) {
 						// mParas for a specific-deal goal is laid out as count, then a (game code,
 						// finished flag) pair per deal; e.g. [2, 101, 0, 202, 1] means deal 101 is
 						// open and deal 202 is done.
 						List<int> paras = mDailyItem.mParas;
-						int iI = 0;
+						int iPara = 0;
 
 						if (mDailyItem.mEDIT == DailyItem.eDailyItemType.EDIT_WinSpecific) {
-							int nSpePara = paras [iI++];
+							int nSpePara = paras [iPara++];
 							for (int i = 0; i < nSpePara; ++i) {
-								int paraGC = paras [iI++];
-								int paraFinished = paras [iI++];
+								int paraGC = paras [iPara++];
+								int paraFinished = paras [iPara++];
 
 								if (gameCode == paraGC) {
 									if (paraFinished == 0) {
@@ -118,7 +118,7 @@ namespace Freecell
 
 										// Marks this deal finished in place so winning the same
 										// code again does not count twice.
-										paras [iI - 1] = 1;
+										paras [iPara - 1] = 1;
 
 										if (mDailyItem.mCom_Cur == mDailyItem.mCom_Total) {
 											mDailyItem.mCom = true;
@@ -177,13 +177,11 @@ namespace Freecell
 				int min = mDailyItem.mCT_para / 60;
 				subConStr = string.Format (Global.getInstance ().getString ("DI_Time"), min);
 			} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_Move) {
-				int num = mDailyItem.mCT_para;
-				subConStr = string.Format (Global.getInstance ().getString ("DI_Move"), num);
+				subConStr = string.Format (Global.getInstance ().getString ("DI_Move"), mDailyItem.mCT_para);
 			} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_WithoutUndo) {
 				subConStr = Global.getInstance ().getString ("DI_WithoutUndo");
 			} else if (mDailyItem.mEDIT_CT == DailyItem.eDITConditionType.EDIT_Condition_CardsAtATime) {
-				int num = mDailyItem.mCT_para;
-				subConStr = string.Format (Global.getInstance ().getString ("DI_CardsAtATime"), num);
+				subConStr = string.Format (Global.getInstance ().getString ("DI_CardsAtATime"), mDailyItem.mCT_para);
 			}
 
 			return (subConStr);
@@ -257,24 +255,24 @@ namespace Freecell
 
 				int type = mDailyItem.mParas[iPara++];
 				if(type == 0) {  // any suit
-					int num = mDailyItem.mParas[iPara++];
+					int rank = mDailyItem.mParas[iPara++];
 
-					string numStr = string.Empty;
+					string rankStr = string.Empty;
 					// Ranks up to 10 are shown as numbers; 11 to 13 are shown as J, Q and K.
-					if(num <= 10) {
-						numStr = num.ToString();
-					} else if(num == 11) {
-						numStr = "J";
-					} else if(num == 12) {
-						numStr = "Q";
-					} else if(num == 13) {
-						numStr = "K";
+					if(rank <= 10) {
+						rankStr = rank.ToString();
+					} else if(rank == 11) {
+						rankStr = "J";
+					} else if(rank == 12) {
+						rankStr = "Q";
+					} else if(rank == 13) {
+						rankStr = "K";
 					}
 
 					if(mDailyItem.mCom_Total == 1) {
-						cardStr = Global.getInstance().getString("DI_Any") + " <size=30>" + numStr + "</size>";
+						cardStr = Global.getInstance().getString("DI_Any") + " <size=30>" + rankStr + "</size>";
 					} else if(mDailyItem.mCom_Total == 5) {
-						cardStr = Global.getInstance().getString("DI_Five") + " <size=30>" + numStr + "</size>";
+						cardStr = Global.getInstance().getString("DI_Five") + " <size=30>" + rankStr + "</size>";
 					}
 				} else {  // 1 suit
 					int suit = mDailyItem.mParas[iPara++];
