@@ -21,7 +21,7 @@ namespace Freecell
         }
         public void show()
         {
-            Utility.myEscapeCallbacks.Add(new Utility.EscapeKeyCallback(hide));
+            Utility.myEscapeCallbacks.Add(hide);
             this.gameObject.SetActive(true);
             easeIn();
         }
@@ -57,7 +57,7 @@ namespace Freecell
             // an already hidden panel.
             if ( this.gameObject.activeSelf )
             {
-                Utility.myEscapeCallbacks.Remove(new Utility.EscapeKeyCallback(hide));
+                Utility.myEscapeCallbacks.Remove(hide);
                 this.gameObject.SetActive(false);
             }
         }
