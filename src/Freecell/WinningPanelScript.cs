@@ -65,12 +65,12 @@ namespace Freecell
                 {
                     // Each frame adds half the target per second of dt, with a minimum of 1 per
                     // frame. A total of 40 at dt 0.016 gives 0.32, so the step is 1.
-                    int java = (int)((float)m_total * dt / 2f);
-                    if (java < 1)
+                    int totalInc = (int)(m_total * dt / 2f);
+                    if (totalInc < 1)
                     {
-                        java = 1;
+                        totalInc = 1;
                     }
-                    curTotal += java;
+                    curTotal += totalInc;
                     if (curTotal > m_total)
                     {
                         curTotal = m_total;
@@ -78,64 +78,60 @@ namespace Freecell
                     text_totalcom.text = string.Format(Global.getInstance().getString("TotalCom"), curTotal);
                     if (vecLabel_score.Length > 0)
                     {
-                        Text text = vecLabel_score[0];
+                        Text textScore = vecLabel_score[0];
                         // The running value is parsed back from the label, so show must reset the
                         // labels to "0" and "0:00" first.
-                        int curScore = int.Parse(text.text);
-                        int inc = (int)((float)m_score * dt / 2f);
-                        if (inc < 1)
+                        int curScore = int.Parse(textScore.text);
+                        int scoreInc = (int)(m_score * dt / 2f);
+                        if (scoreInc < 1)
                         {
-                            inc = 1;
+                            scoreInc = 1;
                         }
-                        curScore += inc;
+                        curScore += scoreInc;
                         if (curScore > m_score)
                         {
                             curScore = m_score;
                         }
-                        text.text = curScore.ToString();
+                        textScore.text = curScore.ToString();
                         
                         m_audioSource.PlayOneShot(m_audioClip_score, 0.2f);
                     }
                     if (vecLabel_time.Length > 0)
                     {
-                        Text text2 = vecLabel_time[0];
-                        string text3 = text2.text;
-                        string[] filterText = text3.Split(new char[]
-                        {
-                        ':'
-                        });
+                        Text textTime = vecLabel_time[0];
+                        string[] vecTime = textTime.text.Split(':');
                         // Time labels are "m:ss" and are turned back into seconds: "2:05" is 125.
-                        int curTimeUsed = int.Parse(filterText[0]) * 60 + int.Parse(filterText[1]);
-                        int inc2 = (int)((float)m_timeUsed * dt / 2f);
-                        if (inc2 < 1)
+                        int curTimeUsed = int.Parse(vecTime[0]) * 60 + int.Parse(vecTime[1]);
+                        int timeInc = (int)(m_timeUsed * dt / 2f);
+                        if (timeInc < 1)
                         {
-                            inc2 = 1;
+                            timeInc = 1;
                         }
-                        curTimeUsed += inc2;
+                        curTimeUsed += timeInc;
                         if (curTimeUsed > m_timeUsed)
                         {
                             curTimeUsed = m_timeUsed;
                         }
-                        text2.text = string.Format("{0}:{1:D2}", curTimeUsed / 60, curTimeUsed % 60);
+                        textTime.text = string.Format("{0}:{1:D2}", curTimeUsed / 60, curTimeUsed % 60);
                     }
                 }
                 // Moves sit outside the 2.5s window and keep advancing every frame until capped at
                 // m_moves.
                 if (vecLabel_moves.Length > 0)
                 {
-                    Text text4 = vecLabel_moves[0];
-                    int curMoves = int.Parse(text4.text);
-                    int inc3 = (int)((float)m_moves * dt / 2f);
-                    if (inc3 < 1)
+                    Text textMoves = vecLabel_moves[0];
+                    int curMoves = int.Parse(textMoves.text);
+                    int movesInc = (int)(m_moves * dt / 2f);
+                    if (movesInc < 1)
                     {
-                        inc3 = 1;
+                        movesInc = 1;
                     }
-                    curMoves += inc3;
+                    curMoves += movesInc;
                     if (curMoves > m_moves)
                     {
                         curMoves = m_moves;
                     }
-                    text4.text = curMoves.ToString();
+                    textMoves.text = curMoves.ToString();
                 }
                 // Runs once, after the tally window. The time and moves labels are snapped to the
                 // final values because truncated steps can stop short.
@@ -145,60 +141,56 @@ namespace Freecell
                     bool isBreakRecord = false;
                     if (vecLabel_score.Length > 0)
                     {
-                        Text text5 = vecLabel_score[0];
-                        int curScore2 = int.Parse(text5.text);
-                        Text text6 = vecLabel_score[1];
+                        Text textScore = vecLabel_score[0];
+                        int curScore = int.Parse(textScore.text);
+                        Text textBest = vecLabel_score[1];
                         // m_preRecord holds code, best score, best time, least moves and win
                         // count. A value of -1 means no earlier record, so any result counts as a
                         // new best.
                         int preScore = m_preRecord[1];
                         // Score is better when higher; time and moves are better when lower.
-                        if (curScore2 > preScore || preScore < 0)
+                        if (curScore > preScore || preScore < 0)
                         {
                             isBreakRecord = true;
-                            text6.text = text5.text;
-                            Global.getInstance().runTween_bounce(text6.transform);
+                            textBest.text = textScore.text;
+                            Global.getInstance().runTween_bounce(textBest.transform);
                         }
                     }
                     if (vecLabel_time.Length > 0)
                     {
-                        Text text7 = vecLabel_time[0];
-                        string text8 = text7.text;
-                        string[] filterText2 = text8.Split(new char[]
+                        Text textTime = vecLabel_time[0];
+                        string[] vecTime = textTime.text.Split(':');
+                        int curTimeUsed = int.Parse(vecTime[0]) * 60 + int.Parse(vecTime[1]);
+                        if (m_timeUsed > curTimeUsed)
                         {
-                        ':'
-                        });
-                        int curTimeUsed2 = int.Parse(filterText2[0]) * 60 + int.Parse(filterText2[1]);
-                        if (m_timeUsed > curTimeUsed2)
-                        {
-                            curTimeUsed2 = m_timeUsed;
-                            text7.text = string.Format("{0}:{1:D2}", curTimeUsed2 / 60, curTimeUsed2 % 60);
+                            curTimeUsed = m_timeUsed;
+                            textTime.text = string.Format("{0}:{1:D2}", curTimeUsed / 60, curTimeUsed % 60);
                         }
-                        Text text9 = vecLabel_time[1];
+                        Text textBest = vecLabel_time[1];
                         int preTimeUsed = m_preRecord[2];
-                        if (curTimeUsed2 < preTimeUsed || preTimeUsed < 0)
+                        if (curTimeUsed < preTimeUsed || preTimeUsed < 0)
                         {
                             isBreakRecord = true;
-                            text9.text = text7.text;
-                            Global.getInstance().runTween_bounce(text9.transform);
+                            textBest.text = textTime.text;
+                            Global.getInstance().runTween_bounce(textBest.transform);
                         }
                     }
                     if (vecLabel_moves.Length > 0)
                     {
-                        Text text10 = vecLabel_moves[0];
-                        int curMoves2 = int.Parse(text10.text);
-                        if (m_moves > curMoves2)
+                        Text textMoves = vecLabel_moves[0];
+                        int curMoves = int.Parse(textMoves.text);
+                        if (m_moves > curMoves)
                         {
-                            curMoves2 = m_moves;
-                            text10.text = curMoves2.ToString();
+                            curMoves = m_moves;
+                            textMoves.text = curMoves.ToString();
                         }
-                        Text text11 = vecLabel_moves[1];
+                        Text textBest = vecLabel_moves[1];
                         int preMoves = m_preRecord[3];
-                        if (curMoves2 < preMoves || preMoves < 0)
+                        if (curMoves < preMoves || preMoves < 0)
                         {
                             isBreakRecord = true;
-                            text11.text = text10.text;
-                            Global.getInstance().runTween_bounce(text11.transform);
+                            textBest.text = textMoves.text;
+                            Global.getInstance().runTween_bounce(textBest.transform);
                         }
                     }
                     float delay = 0.01f;
@@ -255,23 +247,17 @@ namespace Freecell
             m_dt = 0;
             m_checked = false;
             curTotal = 0;
-            Text[] array = vecLabel_score;
-            for (int i = 0; i < array.Length; i++)
+            foreach (Text text in vecLabel_score)
             {
-                Text text = array[i];
                 text.text = "0";
             }
-            Text[] array2 = vecLabel_time;
-            for (int j = 0; j < array2.Length; j++)
+            foreach (Text text in vecLabel_time)
             {
-                Text text2 = array2[j];
-                text2.text = "0:00";
+                text.text = "0:00";
             }
-            Text[] array3 = vecLabel_moves;
-            for (int k = 0; k < array3.Length; k++)
+            foreach (Text text in vecLabel_moves)
             {
-                Text text3 = array3[k];
-                text3.text = "0";
+                text.text = "0";
             }
             // Adds a bonus for speed and few moves. Score 500 in 99s with 120 moves gives 500 +
             // 10000 + 800 = 11300. Above 200 moves the move bonus is negative, and the +1 keeps a
@@ -308,7 +294,7 @@ namespace Freecell
             {
                 timeMax = m_timeUsed;
             }
-            totalTime += (long)m_timeUsed;
+            totalTime += m_timeUsed;
             timeAverage = (int)(totalTime / totalCompleted);
             if (movesMin == 0 || m_moves < movesMin)
             {
