@@ -65,14 +65,14 @@ public class WinningPanelScript : MonoBehaviour {
 					Text textScore = vecLabel_score[0];
 					// The labels hold the running count, so show must reset them to "0" and "0:00"
 					// first or the parse fails.
-					int numCurl = int.Parse(textScore.text);
+					int curScore = int.Parse(textScore.text);
 					inc = (int)(m_score * dtInc / 2);
 					if(inc < 1)
 						inc = 1;
-					numCurl += inc;
-					if(numCurl > m_score)
-						numCurl = m_score;
-					textScore.text = numCurl.ToString();
+					curScore += inc;
+					if(curScore > m_score)
+						curScore = m_score;
+					textScore.text = curScore.ToString();
 
 					m_audioSource.PlayOneShot(m_audioClip_score, 0.2f);
 				}
@@ -80,30 +80,29 @@ public class WinningPanelScript : MonoBehaviour {
 				if(vecLabel_time.Length > 0)
 				{
 					Text textTime = vecLabel_time[0];
-					string strTime = textTime.text;
-					string[] vecTime = strTime.Split(':');
-					int numCurl = int.Parse(vecTime[0])*60 + int.Parse(vecTime[1]);
+					string[] vecTime = textTime.text.Split(':');
+					int curTimeUsed = int.Parse(vecTime[0])*60 + int.Parse(vecTime[1]);
 					inc = (int)(m_timeUsed * dtInc / 2);
 					if(inc < 1)
 						inc = 1;
-					numCurl += inc;
-					if(numCurl > m_timeUsed)
-						numCurl = m_timeUsed;
-					textTime.text = string.Format("{0}:{1:D2}", numCurl/60, numCurl%60);
+					curTimeUsed += inc;
+					if(curTimeUsed > m_timeUsed)
+						curTimeUsed = m_timeUsed;
+					textTime.text = string.Format("{0}:{1:D2}", curTimeUsed/60, curTimeUsed%60);
 				}
 			}
 			// The moves counter keeps rising after the 2.5 s window, until it reaches its target.
 			if(vecLabel_moves.Length > 0)
 			{
 				Text textMoves = vecLabel_moves[0];
-				int numCurl = int.Parse(textMoves.text);
+				int curMoves = int.Parse(textMoves.text);
 				int inc = (int)(m_moves * dtInc / 2);
 				if(inc < 1)
 					inc = 1;
-				numCurl += inc;
-				if(numCurl > m_moves)
-					numCurl = m_moves;
-				textMoves.text = numCurl.ToString();
+				curMoves += inc;
+				if(curMoves > m_moves)
+					curMoves = m_moves;
+				textMoves.text = curMoves.ToString();
 			}
 
 			// The record check runs once, after the count-up window; m_checked stops it from
@@ -117,12 +116,12 @@ public class WinningPanelScript : MonoBehaviour {
 				if(vecLabel_score.Length > 0)
 				{
 					Text textScore = vecLabel_score[0];
-					int num1 = int.Parse(textScore.text);
+					int curScore = int.Parse(textScore.text);
 					Text textBest = vecLabel_score[1];
 					// m_preRecord holds code, score, time, moves, plays; -1 marks a game with no
 					// earlier record, so any result counts as a new best.
-					int num2 = m_preRecord[1];
-					if(num1 > num2 || num2 < 0)
+					int preScore = m_preRecord[1];
+					if(curScore > preScore || preScore < 0)
 					{
 						isBreak = true;
 						textBest.text = textScore.text;
@@ -132,19 +131,18 @@ public class WinningPanelScript : MonoBehaviour {
 				if(vecLabel_time.Length > 0)
 				{
 					Text textTime = vecLabel_time[0];
-					string strTime = textTime.text;
-					string[] vecTime = strTime.Split(':');
-					int num1 = int.Parse(vecTime[0])*60 + int.Parse(vecTime[1]);
+					string[] vecTime = textTime.text.Split(':');
+					int curTimeUsed = int.Parse(vecTime[0])*60 + int.Parse(vecTime[1]);
 					// The time counter can stop short of its target when the window ends, so it is
 					// snapped to the final value before comparing.
-					if(m_timeUsed > num1)
+					if(m_timeUsed > curTimeUsed)
 					{
-						num1 = m_timeUsed;
-						textTime.text = string.Format("{0}:{1:D2}", num1/60, num1%60);
+						curTimeUsed = m_timeUsed;
+						textTime.text = string.Format("{0}:{1:D2}", curTimeUsed/60, curTimeUsed%60);
 					}
 					Text textBest = vecLabel_time[1];
-					int num2 = m_preRecord[2];
-					if(num1 < num2 || num2 < 0)
+					int preTimeUsed = m_preRecord[2];
+					if(curTimeUsed < preTimeUsed || preTimeUsed < 0)
 					{
 						isBreak = true;
 						textBest.text = textTime.text;
@@ -154,16 +152,16 @@ public class WinningPanelScript : MonoBehaviour {
 				if(vecLabel_moves.Length > 0)
 				{
 					Text textMoves = vecLabel_moves[0];
-					int num1 = int.Parse(textMoves.text);
+					int curMoves = int.Parse(textMoves.text);
 					// The moves counter is snapped the same way.
-					if(m_moves > num1)
+					if(m_moves > curMoves)
 					{
-						num1 = m_moves;
-						textMoves.text = num1.ToString();
+						curMoves = m_moves;
+						textMoves.text = curMoves.ToString();
 					}
 					Text textBest = vecLabel_moves[1];
-					int num2 = m_preRecord[3];
-					if(num1 < num2 || num2 < 0)
+					int preMoves = m_preRecord[3];
+					if(curMoves < preMoves || preMoves < 0)
 					{
 						isBreak = true;
 						textBest.text = textMoves.text;
@@ -253,13 +251,13 @@ public class WinningPanelScript : MonoBehaviour {
 		
 		long games_played = bufS.ReadLong();
 		long games_won = bufS.ReadLong();
-		long cum_score = bufS.ReadLong();
+		long best_score = bufS.ReadLong();
 		int fastest_time = bufS.ReadInt();
 		int slowest_time = bufS.ReadInt();
 		int avg_time = bufS.ReadInt();
 		int fewest_moves = bufS.ReadInt();
 		int most_moves = bufS.ReadInt();
-		int highest_score = bufS.ReadInt();
+		int win_streak = bufS.ReadInt();
 		int longest_win_streak = bufS.ReadInt();
 		
 		// The stored average is truncated, so rebuilding the total time from average times wins
@@ -268,9 +266,9 @@ public class WinningPanelScript : MonoBehaviour {
 		games_played ++;
 		games_won ++;
 		// This field is written as the best single score, not a running total.
-		if(m_score > cum_score)
+		if(m_score > best_score)
 		{
-			cum_score = m_score;		
+			best_score = m_score;		
 		}
 		// 0 means no record yet, since a missing file reads as zeros.
 		if(fastest_time == 0 || m_timeUsed < fastest_time)
@@ -291,25 +289,24 @@ public class WinningPanelScript : MonoBehaviour {
 		{
 			most_moves = m_moves;
 		}
-		// The highest-score slot is used here as the current win streak, and the longest streak
-		// follows it.
-		highest_score ++;
-		if(highest_score > longest_win_streak)
+		// The current win streak grows by one, and the longest streak follows it.
+		win_streak ++;
+		if(win_streak > longest_win_streak)
 		{
-			longest_win_streak = highest_score;		
+			longest_win_streak = win_streak;		
 		}
 		
 		// Fields are rewritten in the same order refreshValues reads them.
 		bufS.Clear ();
 		bufS.WriteLong (games_played);
 		bufS.WriteLong (games_won);
-		bufS.WriteLong (cum_score);
+		bufS.WriteLong (best_score);
 		bufS.WriteInt (fastest_time);
 		bufS.WriteInt (slowest_time);
 		bufS.WriteInt (avg_time);
 		bufS.WriteInt (fewest_moves);
 		bufS.WriteInt (most_moves);
-		bufS.WriteInt (highest_score);
+		bufS.WriteInt (win_streak);
 		bufS.WriteInt (longest_win_streak);
 		
 		bufS.Save (fileName);
@@ -382,8 +379,8 @@ public class WinningPanelScript : MonoBehaviour {
 		// fewest moves, times played.
 		if (!bufS.Empty ()) 
 		{
-			int num = bufS.ReadInt();
-			for (int i = 0; i < num; i++) 
+			int recordCount = bufS.ReadInt();
+			for (int i = 0; i < recordCount; i++) 
 			{
 				List<int> record = bufS.ReadIntVector ();
 				if(record.Count > 0)
