@@ -98,12 +98,9 @@ namespace Freecell
                 BufferSonic b = new BufferSonic();
                 b.Save("record.adv");
                 Global.getInstance().m_vecGameCodePlayed.Clear();
-                BufferSonic b1 = new BufferSonic();
-                b1.Save("statistics.adv");
-                BufferSonic b2 = new BufferSonic();
-                b2.Save("level.adv");
-                BufferSonic b3 = new BufferSonic();
-                b3.Save("daily.adv");
+                new BufferSonic().Save("statistics.adv");
+                new BufferSonic().Save("level.adv");
+                new BufferSonic().Save("daily.adv");
                 Global.getInstance().resetDailys();
 
                 b.DelDir("record");

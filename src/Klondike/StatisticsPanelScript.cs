@@ -38,13 +38,13 @@ public class StatisticsPanelScript : MonoBehaviour {
 		// every field starts at 0.
 		long games_played1 = bufS1.ReadLong ();
 		long games_won1 = bufS1.ReadLong();
-		long cum_score1 = bufS1.ReadLong();
+		long best_score1 = bufS1.ReadLong();
 		int fastest_time1 = bufS1.ReadInt();
 		int slowest_time1 = bufS1.ReadInt();
 		int avg_time1 = bufS1.ReadInt();
 		int fewest_moves1 = bufS1.ReadInt();
 		int most_moves1 = bufS1.ReadInt();
-		int highest_score1 = bufS1.ReadInt();
+		int win_streak1 = bufS1.ReadInt();
 		int longest_win_streak1 = bufS1.ReadInt();
 
 		m_textValues_drawOne [0].text = games_played1.ToString();
@@ -67,14 +67,14 @@ public class StatisticsPanelScript : MonoBehaviour {
 		}
 		else
 		{
-			m_textValues_drawOne [3].text = cum_score1.ToString ();
+			m_textValues_drawOne [3].text = best_score1.ToString ();
 			// Times are stored in whole seconds and shown as m:ss, e.g. 125 becomes "2:05".
 			m_textValues_drawOne [4].text = string.Format("{0}:{1:D2}", fastest_time1/60, fastest_time1%60);
 			m_textValues_drawOne [5].text = string.Format("{0}:{1:D2}", slowest_time1/60, slowest_time1%60);
 			m_textValues_drawOne [6].text = string.Format("{0}:{1:D2}", avg_time1/60, avg_time1%60);
 			m_textValues_drawOne [7].text = fewest_moves1.ToString ();
 			m_textValues_drawOne [8].text = most_moves1.ToString ();
-			m_textValues_drawOne [9].text = highest_score1.ToString ();
+			m_textValues_drawOne [9].text = win_streak1.ToString ();
 			m_textValues_drawOne [10].text = longest_win_streak1.ToString ();
 		}
 
@@ -82,13 +82,13 @@ public class StatisticsPanelScript : MonoBehaviour {
 		bufS3.Load (Global.getInstance().getStatisticsFileName (3));
 		long games_played3 = bufS3.ReadLong ();
 		long games_won3 = bufS3.ReadLong();
-		long cum_score3 = bufS3.ReadLong();
+		long best_score3 = bufS3.ReadLong();
 		int fastest_time3 = bufS3.ReadInt();
 		int slowest_time3 = bufS3.ReadInt();
 		int avg_time3 = bufS3.ReadInt();
 		int fewest_moves3 = bufS3.ReadInt();
 		int most_moves3 = bufS3.ReadInt();
-		int highest_score3 = bufS3.ReadInt();
+		int win_streak3 = bufS3.ReadInt();
 		int longest_win_streak3 = bufS3.ReadInt();
 		
 		m_textValues_drawThree [0].text = games_played3.ToString();
@@ -107,13 +107,13 @@ public class StatisticsPanelScript : MonoBehaviour {
 		}
 		else
 		{
-			m_textValues_drawThree [3].text = cum_score3.ToString ();
+			m_textValues_drawThree [3].text = best_score3.ToString ();
 			m_textValues_drawThree [4].text = string.Format("{0}:{1:D2}", fastest_time3/60, fastest_time3%60);
 			m_textValues_drawThree [5].text = string.Format("{0}:{1:D2}", slowest_time3/60, slowest_time3%60);
 			m_textValues_drawThree [6].text = string.Format("{0}:{1:D2}", avg_time3/60, avg_time3%60);
 			m_textValues_drawThree [7].text = fewest_moves3.ToString ();
 			m_textValues_drawThree [8].text = most_moves3.ToString ();
-			m_textValues_drawThree [9].text = highest_score3.ToString ();
+			m_textValues_drawThree [9].text = win_streak3.ToString ();
 			m_textValues_drawThree [10].text = longest_win_streak3.ToString ();
 		}
 
