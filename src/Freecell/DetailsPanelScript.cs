@@ -31,7 +31,7 @@ namespace Freecell
 			
 			float posY = fHeightHalf;
 			
-			GameObject insObj = Instantiate (detailItemPrefab, mDetails) as GameObject;
+			GameObject insObj = Instantiate (detailItemPrefab, mDetails);
 			insObj.transform.rotation = mDetails.rotation;
 			insObj.transform.localScale = mDetails.localScale;
 			insObj.transform.localPosition = new Vector3(0, posY, 0);
@@ -41,7 +41,7 @@ namespace Freecell
 			while (posY > -(fHeightHalf - 64 * 2)) {
 				posY -= 64;
 
-				insObj = Instantiate (detailItemPrefab, mDetails) as GameObject;
+				insObj = Instantiate (detailItemPrefab, mDetails);
 				insObj.transform.rotation = mDetails.rotation;
 				insObj.transform.localScale = mDetails.localScale;
 				insObj.transform.localPosition = new Vector3(0, posY, 0);

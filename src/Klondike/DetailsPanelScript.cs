@@ -37,22 +37,22 @@ namespace Klondike {
 
         private void Awake() {
             float detailsHeight = this.mDetails.rect.height;
-            float lineNum = (detailsHeight / 2.0f);
-            GameObject newDetail = GameObject.Instantiate(this.detailItemPrefab, this.mDetails) as GameObject;
+            float posY = (detailsHeight / 2.0f);
+            GameObject newDetail = GameObject.Instantiate(this.detailItemPrefab, this.mDetails);
             newDetail.transform.rotation = this.mDetails.rotation;
             newDetail.transform.localScale = this.mDetails.localScale;
-            newDetail.transform.localPosition = new Vector3(0, lineNum, 0);
+            newDetail.transform.localPosition = new Vector3(0, posY, 0);
             mListItems.Add(newDetail.GetComponent<DetailItemScript>());
             // Rows are placed 86 units apart, starting at the top edge. For example, a height of
             // 860 gives rows at 430, 344 and so on down to -258, which makes 9 rows. The row count
             // fixes the page size.
-            while (lineNum > -detailsHeight / 2.0f + 172f) {
-                lineNum -= 86f;
-                GameObject newDetail1 = GameObject.Instantiate(this.detailItemPrefab, this.mDetails) as GameObject;
-                newDetail1.transform.rotation = this.mDetails.rotation;
-                newDetail1.transform.localScale = this.mDetails.localScale;
-                newDetail1.transform.localPosition = new Vector3(0, lineNum, 0);
-                mListItems.Add(newDetail1.GetComponent<DetailItemScript>());
+            while (posY > -detailsHeight / 2.0f + 172f) {
+                posY -= 86f;
+                GameObject nextDetail = GameObject.Instantiate(this.detailItemPrefab, this.mDetails);
+                nextDetail.transform.rotation = this.mDetails.rotation;
+                nextDetail.transform.localScale = this.mDetails.localScale;
+                nextDetail.transform.localPosition = new Vector3(0, posY, 0);
+                mListItems.Add(nextDetail.GetComponent<DetailItemScript>());
             }
         }
 
@@ -157,49 +157,49 @@ namespace Klondike {
                     var btnPara = 0;
                     int gameCode = this.m_vecCode[i];
 
-                    var fileName = Global.getInstance().getRecordFileNameByCode(gameCode, 1);
-                    BufferSonic bs = new BufferSonic();
-                    bs.Load(fileName);
+                    var fileName1 = Global.getInstance().getRecordFileNameByCode(gameCode, 1);
+                    BufferSonic bs1 = new BufferSonic();
+                    bs1.Load(fileName1);
 
-                    List<int> list1 = new List<int>();
-                    if (!bs.Empty()) {
+                    List<int> vecData1 = new List<int>();
+                    if (!bs1.Empty()) {
                         // The file holds a count followed by int vectors. The first vector whose
                         // first value equals gameCode is used. If there is no match, the list
                         // stays empty and this mode is left blank.
-                        var Loop_Count = bs.ReadInt();
-                        for (var loop = 0; loop < Loop_Count; loop++) {
-                            List<int> list2 = bs.ReadIntVector();
-                            if (list2.Count > 0 && list2[0] == gameCode) {
-                                list1 = list2;
+                        var recordCount = bs1.ReadInt();
+                        for (var loop = 0; loop < recordCount; loop++) {
+                            List<int> vecDataTemp = bs1.ReadIntVector();
+                            if (vecDataTemp.Count > 0 && vecDataTemp[0] == gameCode) {
+                                vecData1 = vecDataTemp;
                                 break;
                             }
                         }
                     }
 
-                    if (list1.Count > 0) {
+                    if (vecData1.Count > 0) {
                         // A matched record must hold at least five values, or indexing here
                         // throws.
-                        item.setTexts_draw1(list1[0], list1[1], list1[2], list1[3], list1[4]);
+                        item.setTexts_draw1(vecData1[0], vecData1[1], vecData1[2], vecData1[3], vecData1[4]);
                         btnPara++;
                     }
 
-                    var fileName1 = Global.getInstance().getRecordFileNameByCode(gameCode, 3);
-                    BufferSonic bs1 = new BufferSonic();
-                    bs1.Load(fileName1);
-                    List<int> list3 = new List<int>();
-                    if (!bs1.Empty()) {
-                        var Loop_Count = bs1.ReadInt();
-                        for (var loop = 0; loop < Loop_Count; loop++) {
-                            List<int> list2 = bs1.ReadIntVector();
-                            if (list2.Count > 0 && list2[0] == gameCode) {
-                                list3 = list2;
+                    var fileName3 = Global.getInstance().getRecordFileNameByCode(gameCode, 3);
+                    BufferSonic bs3 = new BufferSonic();
+                    bs3.Load(fileName3);
+                    List<int> vecData3 = new List<int>();
+                    if (!bs3.Empty()) {
+                        var recordCount = bs3.ReadInt();
+                        for (var loop = 0; loop < recordCount; loop++) {
+                            List<int> vecDataTemp = bs3.ReadIntVector();
+                            if (vecDataTemp.Count > 0 && vecDataTemp[0] == gameCode) {
+                                vecData3 = vecDataTemp;
                                 break;
                             }
                         }
                     }
 
-                    if (list3.Count > 0) {
-                        item.setTexts_draw3(list3[0], list3[1], list3[2], list3[3], list3[4]);
+                    if (vecData3.Count > 0) {
+                        item.setTexts_draw3(vecData3[0], vecData3[1], vecData3[2], vecData3[3], vecData3[4]);
                         btnPara += 3;
                     }
 
