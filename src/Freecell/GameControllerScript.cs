@@ -207,12 +207,12 @@ namespace Freecell
                     }
                     for (int i = 0; i < 4; ++i)
                     {
-                        int tmp = sonic.ReadInt();
-                        if (tmp >= 0)
+                        int cellCard = sonic.ReadInt();
+                        if (cellCard >= 0)
                         {
                             Card card = new Card();
-                            card.card = tmp;
-                            card.trans = getCardTransform(tmp);
+                            card.card = cellCard;
+                            card.trans = getCardTransform(cellCard);
                             card.trans.localPosition = m_transform_freecells[i].localPosition;
                             card.tarPos = card.trans.localPosition;
                             m_freecells[i] = card;
@@ -244,8 +244,8 @@ namespace Freecell
                     m_labelScore.text = m_score;
 
                     m_time = sonic.ReadInt();
-                    int m = (int)m_time;
-                    m_labelTime.text = string.Format("{0}:{1:D2}", m / 60, m % 60);
+                    int seconds = (int)m_time;
+                    m_labelTime.text = string.Format("{0}:{1:D2}", seconds / 60, seconds % 60);
 
                     m_movesUsed = sonic.ReadString();
                     m_labelMoves.text = m_movesUsed;
@@ -406,17 +406,17 @@ namespace Freecell
                 if (m_timeCanCount && Utility.myEscapeCallbacks.Count == 0)
                 {
                     m_time += Time.deltaTime;
-                    int n = (int)m_time;
-                    m_labelTime.text = string.Format("{0}:{1:D2}", n / 60, n % 60);
+                    int seconds = (int)m_time;
+                    m_labelTime.text = string.Format("{0}:{1:D2}", seconds / 60, seconds % 60);
 
-                    int fCard = 0;
+                    int cardsInFoundations = 0;
                     for (int i = 0; i < FC_Size_Foundations; ++i)
                     {
-                        fCard += m_foundations[i].Count;
+                        cardsInFoundations += m_foundations[i].Count;
                     }
                     // The win is detected from 52 cards in the foundations. The game is saved
                     // before the state becomes Winning, because save() ignores the Winning state.
-                    if (fCard >= 52)
+                    if (cardsInFoundations >= 52)
                     {
                         save();
 
@@ -466,13 +466,13 @@ namespace Freecell
 
                         // Integer arithmetic: 576 / 2 * 4 / 5 = 230, so the left and right points
                         // are at x = ±230.
-                        var foundationD = new Vector2(0f - 576 / 2 * 4 / 5, 0f);
+                        var foundationL = new Vector2(0f - 576 / 2 * 4 / 5, 0f);
                         var foundationR = new Vector2(576 / 2 * 4 / 5, 0f);
                         var foundationT = new Vector2(0f, 330f);
                         var foundationB = new Vector2(0f, -330f);
 
                         var vecDest = new List<Vector2>();
-                        vecDest.Add(foundationD);
+                        vecDest.Add(foundationL);
                         vecDest.Add(foundationT);
                         vecDest.Add(foundationR);
                         vecDest.Add(foundationB);
@@ -486,8 +486,8 @@ namespace Freecell
                         for (int i = 0; i < 4; ++i)
                         {
                             var fd = m_foundations[i];
-                            var post = vecDest[i];
-                            var nextPost = vecDest[(i + 1) % 4];
+                            var pos = vecDest[i];
+                            var nextPos = vecDest[(i + 1) % 4];
                             for (int j = fd.Count - 1; j >= 0; --j)
                             {
                                 Card c = fd[j];
@@ -500,8 +500,8 @@ namespace Freecell
                                 // The first tween overshoots by lerping with t times 30, which
                                 // lands well outside the segment. The second settles the card at
                                 // its spot between this point and the next one.
-                                seq.Append(c.trans.DOLocalMove(Vector2.Lerp(nextPost, post, ((j + 1) / ((float)fd.Count + 1)) * 30), time, false).SetDelay(interval).SetEase(Ease.OutSine));
-                                seq.Append(c.trans.DOLocalMove(Vector2.Lerp(nextPost, post, ((j + 1) / ((float)fd.Count + 1))), time, false).SetEase(Ease.OutSine));
+                                seq.Append(c.trans.DOLocalMove(Vector2.Lerp(nextPos, pos, ((j + 1) / ((float)fd.Count + 1)) * 30), time, false).SetDelay(interval).SetEase(Ease.OutSine));
+                                seq.Append(c.trans.DOLocalMove(Vector2.Lerp(nextPos, pos, ((j + 1) / ((float)fd.Count + 1))), time, false).SetEase(Ease.OutSine));
 
                                 // Only the final card's sequence (foundation 3, bottom card)
                                 // starts the rotation loop. This needs foundation 3 to be
@@ -547,8 +547,8 @@ namespace Freecell
                             {
                                 var card = m_vecReverseFoundation[i];
 
-                                var trans = (card.trans.GetComponent<Image>() as Image);
-                                trans.color = new Color(Color.white.r, Color.white.g, Color.white.b, 1f);
+                                var image = card.trans.GetComponent<Image>();
+                                image.color = new Color(Color.white.r, Color.white.g, Color.white.b, 1f);
 
                                 card.trans.localPosition = pos;
                                 card.trans.eulerAngles = Vector3.zero;
@@ -757,10 +757,10 @@ namespace Freecell
         {
             bool result = true; // 在这里限制按钮上的滑动
 
-            var gameResult = new PointerEventData(null);
-            gameResult.position = screenPos;
+            var gameEventData = new PointerEventData(null);
+            gameEventData.position = screenPos;
             var gameList = new List<RaycastResult>();
-            m_GR.Raycast(gameResult, gameList);
+            m_GR.Raycast(gameEventData, gameList);
             foreach (var gameItem in gameList)
             {
                 if (gameItem.gameObject.tag != "Card")
@@ -772,10 +772,10 @@ namespace Freecell
 
             if (result)
             {
-                var topResult = new PointerEventData(null);
-                topResult.position = screenPos;
+                var topEventData = new PointerEventData(null);
+                topEventData.position = screenPos;
                 var topList = new List<RaycastResult>();
-                m_GR_top.Raycast(topResult, topList);
+                m_GR_top.Raycast(topEventData, topList);
                 foreach (var topItem in topList)
                 {
                     if (topItem.gameObject.tag != "Card")
@@ -907,17 +907,17 @@ namespace Freecell
                     }
                     if (selCard != null)
                     {
-                        IntVector2 tableX = cardInTableauIndex(selCard.card);
-                        if (tableX.x >= 0 && tableX.y >= 0 && !isCardInTableauInSeq(tableX))
+                        IntVector2 tableauX = cardInTableauIndex(selCard.card);
+                        if (tableauX.x >= 0 && tableauX.y >= 0 && !isCardInTableauInSeq(tableauX))
                         {
-                            var tableau = m_tableaus[tableX.x];
+                            var tableau = m_tableaus[tableauX.x];
 
                             // subIdx is the first card below the tapped one that starts a valid
                             // run. Cards up to it are squeezed to 22 units and the rest get 44.
-                            int subIdx = tableX.y + 1;
+                            int subIdx = tableauX.y + 1;
                             for (; subIdx < tableau.Count; ++subIdx)
                             {
-                                if (isCardInTableauInSeq(new IntVector2(tableX.x, subIdx)))
+                                if (isCardInTableauInSeq(new IntVector2(tableauX.x, subIdx)))
                                 {
                                     break;
                                 }
@@ -930,14 +930,14 @@ namespace Freecell
                             var card2 = tableau[1];
                             // If the first two cards are already closer than 36 units, the column
                             // is taken as condensed, and the tap spreads it back to full spacing.
-                            bool drag1110 = (card1.trans.localPosition.y - card2.trans.localPosition.y) < 36f;
+                            bool isCondensed = (card1.trans.localPosition.y - card2.trans.localPosition.y) < 36f;
 
                             float posY = tableau[0].trans.localPosition.y;
                             for (int i = 1; i < tableau.Count; ++i) // 补重叠
                             {
                                 var card = tableau[i];
 
-                                if (drag1110)
+                                if (isCondensed)
                                 {
                                     posY -= 44f;
                                 }
@@ -966,7 +966,7 @@ namespace Freecell
                 bool singleCard = m_vecCardSel.Count == 1;
                 Card selCard = m_vecCardSel[0];
 
-                int index = cardInCellIndex(selCard.card);
+                int cellIndex = cardInCellIndex(selCard.card);
                 IntVector2 tableauX = cardInTableauIndex(selCard.card);
 
                 // Foundation targets are checked only for a single card. An empty foundation takes
@@ -1044,23 +1044,23 @@ namespace Freecell
                     {
                         List<int> toRemove = new List<int>();
                         bool anyFits = false;
-                        int maxF = -1;
-                        int maxT = -1;
-                        int maxFF = 0;
-                        int maxFE = 0;
-                        int maxTE = 0;
+                        int maxLimit = -1;
+                        int maxLimitTableau = -1;
+                        int toastLimit = 0;
+                        int toastFreeCells = 0;
+                        int toastFreeTableaus = 0;
                         for (int i = 0; i < tableableAbles.Count; ++i)
                         {
                             int tarTableauX = tableableAbles[i];
                             int limit = howManyCardsCanMoveInOnceSuperMove(tarTableauX);
-                            if (limit > maxF)
+                            if (limit > maxLimit)
                             {
-                                maxF = limit;
-                                maxT = tarTableauX;
+                                maxLimit = limit;
+                                maxLimitTableau = tarTableauX;
 
-                                maxFF = limit;
-                                maxFE = m_freeCellNum;
-                                maxTE = m_freeTableauNum;
+                                toastLimit = limit;
+                                toastFreeCells = m_freeCellNum;
+                                toastFreeTableaus = m_freeTableauNum;
                             }
                             if (m_vecCardSel.Count > limit)
                             {
@@ -1073,25 +1073,25 @@ namespace Freecell
                         }
 
                         // The toast uses figures from the tableau with the largest capacity, kept
-                        // in maxFF, maxFE and maxTE.
+                        // in toastLimit, toastFreeCells and toastFreeTableaus.
                         if (!anyFits)
                         {
                             string content = string.Empty;
 
-                            if (maxTE == 0)
+                            if (toastFreeTableaus == 0)
                             {
-                                if (maxFE == 0)
+                                if (toastFreeCells == 0)
                                 {
-                                    content = string.Format(Global.getInstance().getString("NoEmptySlotsSingle"), maxFF, maxFE);
+                                    content = string.Format(Global.getInstance().getString("NoEmptySlotsSingle"), toastLimit, toastFreeCells);
                                 }
                                 else
                                 {
-                                    content = string.Format(Global.getInstance().getString("NoEmptySlotsLite"), maxFF, maxFE);
+                                    content = string.Format(Global.getInstance().getString("NoEmptySlotsLite"), toastLimit, toastFreeCells);
                                 }
                             }
                             else
                             {
-                                content = string.Format(Global.getInstance().getString("NoEmptySlots"), maxFF, maxFE, maxTE);
+                                content = string.Format(Global.getInstance().getString("NoEmptySlots"), toastLimit, toastFreeCells, toastFreeTableaus);
                             }
 
                             m_toast.show(content, m_statusPanel.mIsUp ? 88 : 0, null);
@@ -1107,8 +1107,7 @@ namespace Freecell
                             int idx = 0;
                             for (int i = 0; i < tableableAbles.Count; ++i)
                             {
-                                var sfid = tableableAbles[i];
-                                if (m_tableaus[sfid].Count > 0)
+                                if (m_tableaus[tableableAbles[i]].Count > 0)
                                 {
                                     idx = i;
                                     break;
@@ -1131,35 +1130,35 @@ namespace Freecell
                 else // 两张挤在一起并不能说明发生滑动
                 {
                     int maxTableableAble = -1;
-                    double minArea = 0;
+                    double maxRatio = 0;
                     Rect selCardRect = selCard.trans.boundingRect();
                     for (int ta = 0; ta < tableableAbles.Count; ++ta)
                     {
-                        Rect fromRect = Rect.zero;
+                        Rect targetRect = Rect.zero;
                         var tableau = m_tableaus[tableableAbles[ta]];
 
-                        int taCardCard = -1;
+                        int tableauCard = -1;
                         if (tableau.Count == 0)
                         {
-                            fromRect = m_transform_tableaus[tableableAbles[ta]].boundingRect();
+                            targetRect = m_transform_tableaus[tableableAbles[ta]].boundingRect();
                         }
                         else
                         {
                             var lastCard = tableau[tableau.Count - 1];
-                            taCardCard = lastCard.card;
-                            fromRect = lastCard.trans.boundingRect();
+                            tableauCard = lastCard.card;
+                            targetRect = lastCard.trans.boundingRect();
                         }
 
-                        if (selCardRect.Overlaps(fromRect))
+                        if (selCardRect.Overlaps(targetRect))
                         {
-                            bool tableauable = taCardCard == -1 || (getSymbol(selCard.card) == getSymbol(taCardCard) - 1 && isSuitVary(taCardCard, selCard.card));
+                            bool tableauable = tableauCard == -1 || (getSymbol(selCard.card) == getSymbol(tableauCard) - 1 && isSuitVary(tableauCard, selCard.card));
                             if (tableauable)
                             {
-                                var unionRect = Utility.unionRect(selCardRect, fromRect);
-                                var area = 1.0 / (unionRect.size.x * unionRect.size.y);
-                                if (area > minArea)
+                                var unionRect = Utility.unionRect(selCardRect, targetRect);
+                                var ratio = 1.0 / (unionRect.size.x * unionRect.size.y);
+                                if (ratio > maxRatio)
                                 {
-                                    minArea = area;
+                                    maxRatio = ratio;
                                     maxTableableAble = tableableAbles[ta];
                                 }
                             }
@@ -1202,15 +1201,15 @@ namespace Freecell
                         if (singleCard)
                         {
                             int maxFoundableAble = -1;
-                            minArea = 0;
+                            maxRatio = 0;
                             for (int fo = 0; fo < FC_Size_Foundations; ++fo) // 多张牌叠加时不能上foundation
                             {
                                 var foundation = m_foundations[fo];
                                 bool foundationable = false;
-                                var fromRect = m_transform_foundations[fo].boundingRect();
+                                var targetRect = m_transform_foundations[fo].boundingRect();
                                 if (foundation.Count == 0)
                                 {
-                                    if (getSymbol(selCard.card) == 1 && selCardRect.Overlaps(fromRect))
+                                    if (getSymbol(selCard.card) == 1 && selCardRect.Overlaps(targetRect))
                                     {
                                         foundationable = true;
                                     }
@@ -1218,18 +1217,18 @@ namespace Freecell
                                 else
                                 {
                                     int fCard = foundation[foundation.Count - 1].card;
-                                    if (getSuit(fCard) == getSuit(selCard.card) && getSymbol(selCard.card) == getSymbol(fCard) + 1 && selCardRect.Overlaps(fromRect))
+                                    if (getSuit(fCard) == getSuit(selCard.card) && getSymbol(selCard.card) == getSymbol(fCard) + 1 && selCardRect.Overlaps(targetRect))
                                     {
                                         foundationable = true;
                                     }
                                 }
                                 if (foundationable)
                                 {
-                                    var unionRect = Utility.unionRect(selCardRect, fromRect);
-                                    var area = 1.0 / (unionRect.size.x * unionRect.size.y);
-                                    if (area > minArea)
+                                    var unionRect = Utility.unionRect(selCardRect, targetRect);
+                                    var ratio = 1.0 / (unionRect.size.x * unionRect.size.y);
+                                    if (ratio > maxRatio)
                                     {
-                                        minArea = area;
+                                        maxRatio = ratio;
                                         maxFoundableAble = fo;
                                     }
                                 }
@@ -1243,25 +1242,25 @@ namespace Freecell
                             if (!succeed)
                             {
                                 int maxCellableAble = -1;
-                                minArea = 0;
+                                maxRatio = 0;
                                 for (int i = 0; i < FC_Size_Cells; ++i)
                                 {
                                     bool cellable = false;
                                     var freecell = m_freecells[i];
                                     if (freecell == null)
                                     {
-                                        var fromRect = m_transform_freecells[i].boundingRect();
-                                        if (selCardRect.Overlaps(fromRect))
+                                        var targetRect = m_transform_freecells[i].boundingRect();
+                                        if (selCardRect.Overlaps(targetRect))
                                         {
                                             cellable = true;
                                         }
                                         if (cellable)
                                         {
-                                            var unionRect = Utility.unionRect(selCardRect, fromRect);
-                                            var area = 1.0 / (unionRect.size.x * unionRect.size.y);
-                                            if (area > minArea)
+                                            var unionRect = Utility.unionRect(selCardRect, targetRect);
+                                            var ratio = 1.0 / (unionRect.size.x * unionRect.size.y);
+                                            if (ratio > maxRatio)
                                             {
-                                                minArea = area;
+                                                maxRatio = ratio;
                                                 maxCellableAble = i;
                                             }
                                         }
@@ -1290,12 +1289,12 @@ namespace Freecell
                     // rollBack tells the two forms apart by the '('.
                     string moveElem = string.Format("{0}", selCard.card);
                     moveElem += " ";
-                    // The source must be read before the move clears it. index and tableauX were
-                    // captured before the move, so they still point at the origin.
-                    if (index != -1)
+                    // The source must be read before the move clears it. cellIndex and tableauX
+                    // were captured before the move, so they still point at the origin.
+                    if (cellIndex != -1)
                     {
-                        m_freecells[index] = null;
-                        moveElem += string.Format("{0}", index);
+                        m_freecells[cellIndex] = null;
+                        moveElem += string.Format("{0}", cellIndex);
                     }
                     else if (tableauX.x != -1 && tableauX.y != -1)
                     {
@@ -1450,11 +1449,11 @@ namespace Freecell
                 m_vecCardSel.Add(canFoundCard);
                 moveSelCardToFoundation(canFoundIdx);
 
-                int index = cardInCellIndex(canFoundCard.card);
+                int cellIndex = cardInCellIndex(canFoundCard.card);
                 IntVector2 tableauX = cardInTableauIndex(canFoundCard.card);
-                if (index >= 0)
+                if (cellIndex >= 0)
                 {
-                    m_freecells[index] = null;
+                    m_freecells[cellIndex] = null;
                 }
                 else if (tableauX.x >= 0 && tableauX.y >= 0)
                 {
@@ -1922,13 +1921,13 @@ namespace Freecell
         /// </summary>
         bool isSuitVary(int card1, int card2)
         {
-            char a = getSuit(card1);
-            char b = getSuit(card2);
+            char suit1 = getSuit(card1);
+            char suit2 = getSuit(card2);
 
-            bool c = (a == 'd' || a == 'h');
-            bool d = (b == 'd' || b == 'h');
+            bool isRed1 = (suit1 == 'd' || suit1 == 'h');
+            bool isRed2 = (suit2 == 'd' || suit2 == 'h');
 
-            return (c != d);
+            return (isRed1 != isRed2);
         }
 
         /// <summary>
@@ -1956,7 +1955,7 @@ namespace Freecell
                 {
                     int intCard = int.Parse(moveSeg[0]);
                     Card selCard = findCard(intCard);
-                    int index = cardInFoundationIndex(intCard);
+                    int foundationIndex = cardInFoundationIndex(intCard);
                     int cellIndex = cardInCellIndex(intCard);
                     // The card's current location is looked up to find where to take it from; the
                     // record gives only the destination it returns to.
@@ -1968,13 +1967,13 @@ namespace Freecell
                     {
                         int rightP = moveDeclare.IndexOf(")");
 
-                        string o1 = moveDeclare.Substring(leftP + 1, rightP - (leftP + 1));
-                        string[] indexs = o1.Split(',');
+                        string coordText = moveDeclare.Substring(leftP + 1, rightP - (leftP + 1));
+                        string[] indexs = coordText.Split(',');
                         IntVector2 toTableauIndex = new IntVector2(int.Parse(indexs[0]), int.Parse(indexs[1]));
 
                         var toTableau = m_tableaus[toTableauIndex.x];
-                        string o2 = moveDeclare.Substring(rightP + 1, moveDeclare.Length - (rightP + 1));
-                        int cardsMoved = int.Parse(o2);
+                        string countText = moveDeclare.Substring(rightP + 1, moveDeclare.Length - (rightP + 1));
+                        int cardsMoved = int.Parse(countText);
 
                         Vector2 toTableauPos;
                         if (toTableau.Count == 0)
@@ -2006,9 +2005,9 @@ namespace Freecell
                             vecFromCard.Add(m_freecells[cellIndex]);
                             m_freecells[cellIndex] = null;
                         }
-                        else if (index >= 0)
+                        else if (foundationIndex >= 0)
                         {
-                            var foundation = m_foundations[index];
+                            var foundation = m_foundations[foundationIndex];
                             if (foundation.Count > 0)
                             {
                                 vecFromCard.Add(foundation[foundation.Count - 1]);
@@ -2047,9 +2046,9 @@ namespace Freecell
                             // forward move, which also costs none.
                             m_isFromCellToCell = true;
                         }
-                        else if (index >= 0)
+                        else if (foundationIndex >= 0)
                         {
-                            var foundation = m_foundations[index];
+                            var foundation = m_foundations[foundationIndex];
                             if (foundation.Count > 0)
                             {
                                 foundation.RemoveAt(foundation.Count - 1);
