@@ -191,7 +191,7 @@ namespace Freecell
                     // Load order must mirror save(): 4 foundation vectors, 4 cell ints (-1 means
                     // empty), 8 tableau vectors, then the game code, score, time, moves used and
                     // move list.
-                    for (int i = 0; i < 4; ++i)
+                    for (int i = 0; i < FC_Size_Foundations; ++i)
                     {
                         var vec = sonic.ReadIntVector();
                         foreach (var item in vec)
@@ -205,7 +205,7 @@ namespace Freecell
                             m_vecAllCard.Add(card);
                         }
                     }
-                    for (int i = 0; i < 4; ++i)
+                    for (int i = 0; i < FC_Size_Cells; ++i)
                     {
                         int cellCard = sonic.ReadInt();
                         if (cellCard >= 0)
@@ -219,7 +219,7 @@ namespace Freecell
                             m_vecAllCard.Add(card);
                         }
                     }
-                    for (int i = 0; i < 8; ++i)
+                    for (int i = 0; i < FC_Size_Tableaus; ++i)
                     {
                         var vec = sonic.ReadIntVector();
                         for (int j = 0; j < vec.Count; ++j)
@@ -436,8 +436,7 @@ namespace Freecell
                             var fd = m_foundations[i];
                             for (int j = fd.Count - 1; j >= 0; --j)
                             {
-                                Card c = fd[j];
-                                m_vecReverseFoundation.Add(c);
+                                m_vecReverseFoundation.Add(fd[j]);
                             }
                         }
                     }
@@ -466,7 +465,7 @@ namespace Freecell
 
                         // Integer arithmetic: 576 / 2 * 4 / 5 = 230, so the left and right points
                         // are at x = ±230.
-                        var foundationL = new Vector2(0f - 576 / 2 * 4 / 5, 0f);
+                        var foundationL = new Vector2(-(576 / 2 * 4 / 5), 0f);
                         var foundationR = new Vector2(576 / 2 * 4 / 5, 0f);
                         var foundationT = new Vector2(0f, 330f);
                         var foundationB = new Vector2(0f, -330f);
@@ -483,7 +482,7 @@ namespace Freecell
                         m_vecRotation.Clear();
                         m_rotationInterval = 0.8f;
 
-                        for (int i = 0; i < 4; ++i)
+                        for (int i = 0; i < FC_Size_Foundations; ++i)
                         {
                             var fd = m_foundations[i];
                             var pos = vecDest[i];
@@ -704,7 +703,7 @@ namespace Freecell
             {
                 var sonic = new BufferSonic();
                 
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < FC_Size_Foundations; ++i)
                 {
                     var fd = m_foundations[i];
                     var vec = new List<int>();
@@ -714,7 +713,7 @@ namespace Freecell
                     }
                     sonic.WriteIntVector(vec);
                 }
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < FC_Size_Cells; ++i)
                 {
                     var fc = m_freecells[i];
                     if (fc != null)
@@ -726,7 +725,7 @@ namespace Freecell
                         sonic.WriteInt(-1);
                     }
                 }
-                for (int i = 0; i < 8; ++i)
+                for (int i = 0; i < FC_Size_Tableaus; ++i)
                 {
                     var ta = m_tableaus[i];
                     var vec = new List<int>();
@@ -939,7 +938,7 @@ namespace Freecell
 
                                 if (isCondensed)
                                 {
-                                    posY -= 44f;
+                                    posY -= kCardSpace;
                                 }
                                 else
                                 {
@@ -1835,7 +1834,7 @@ namespace Freecell
                     card.tarPos = Vector2.zero;
 
                     card.trans.DOKill();
-                    (card.trans.GetComponent<Image>() as Image).color = Color.white;
+                    card.trans.GetComponent<Image>().color = Color.white;
 
                     m_tableaus[j].Add(card);
 
@@ -1890,9 +1889,7 @@ namespace Freecell
         /// </summary>
         char getSuit(int card)
         {
-            char result = '.';
-            result = "cdhs"[(card >> 4)];
-            return result;
+            return "cdhs"[card >> 4];
         }
 
         /// <summary>
@@ -1911,8 +1908,7 @@ namespace Freecell
         RectTransform getCardTransform(int card)
         {
             string name = getSymbol(card).ToString() + getSuit(card);
-            RectTransform trans = m_transform_card.Find(name) as RectTransform;
-            return trans;
+            return m_transform_card.Find(name) as RectTransform;
         }
 
         /// <summary>
