@@ -192,8 +192,8 @@ namespace Klondike
 							m_vecAllCard.Add (c);
 						}
 					}
-					List<int> ws = buff.ReadIntVector ();
-					foreach(int card in ws)
+					List<int> wasteCards = buff.ReadIntVector ();
+					foreach(int card in wasteCards)
 					{
 						Card c = new Card ();
 						c.card = card;
@@ -203,8 +203,8 @@ namespace Klondike
 						m_vecAllCard.Add (c);
 					}
 					syncWastes (false);
-					List<int> stks = buff.ReadIntVector ();
-					foreach(int card in stks)
+					List<int> stockCards = buff.ReadIntVector ();
+					foreach(int card in stockCards)
 					{
 						Card c = new Card ();
 						c.card = card;
@@ -217,14 +217,14 @@ namespace Klondike
 					}
 					for(int i=0;i<FC_Size_Tableaus;i++)
 					{
-						List<int> tarr = buff.ReadIntVector ();
+						List<int> tableauCards = buff.ReadIntVector ();
 						// Tableau entries are stored as pairs: card value, then 1 if the card is
 						// face up. Odd-length data would throw here, and the catch block below
 						// deals a new game.
-						for(int j=0;j<tarr.Count;j+=2)
+						for(int j=0;j<tableauCards.Count;j+=2)
 						{
-							int card = tarr[j];
-							bool isFlip = 1==tarr[j+1];
+							int card = tableauCards[j];
+							bool isFlip = 1==tableauCards[j+1];
 							Card c = new Card ();
 							c.card = card;
 							c.trans = getCardTransform (card);
@@ -346,8 +346,8 @@ namespace Klondike
 				{
 					if(m_isMouseBegan)
 					{
-						Vector3 tmp = Input.mousePosition - m_lastTouch_mouse;
-						Vector2 deltaPos = new Vector2 (tmp.x, tmp.y);
+						Vector3 mouseDelta = Input.mousePosition - m_lastTouch_mouse;
+						Vector2 deltaPos = new Vector2 (mouseDelta.x, mouseDelta.y);
 						if (deltaPos != Vector2.zero) {
 							touchMoved (new Vector2 (Input.mousePosition.x, Input.mousePosition.y), deltaPos);	
 							m_lastTouch_mouse = Input.mousePosition;
@@ -390,14 +390,14 @@ namespace Klondike
 					m_time += Time.deltaTime;
 					int time = (int)m_time;
 					m_labelTime.text = string.Format("{0}:{1:D2}", time / 60, time % 60);
-					int ff = 0;
+					int cardsInFoundations = 0;
 					for(int i=0;i<FC_Size_Foundations;i++)
 					{
-						ff += m_foundations [i].Count;
+						cardsInFoundations += m_foundations [i].Count;
 					}
 					// A full set of 52 foundation cards ends the game. The game is saved while
 					// state is still Playing, then the winning sequence starts.
-					if (ff >= 52) 
+					if (cardsInFoundations >= 52) 
 					{
 						save ();
 						m_state = eState.State_Winning;
@@ -440,15 +440,15 @@ namespace Klondike
 					if(m_winActFlag)
 					{
 						m_winActFlag = false;
-						Vector2 red  = new Vector2 (-230,0);
-						Vector2 blk  = new Vector2 (230,0);
-						Vector2 heart= new Vector2 (0,330);
-						Vector2 diam = new Vector2 (0,-330);
+						Vector2 leftPos   = new Vector2 (-230,0);
+						Vector2 rightPos  = new Vector2 (230,0);
+						Vector2 topPos    = new Vector2 (0,330);
+						Vector2 bottomPos = new Vector2 (0,-330);
 						List<Vector2> foundationsTarPoss = new List<Vector2> ();
-						foundationsTarPoss.Add (red);
-						foundationsTarPoss.Add (heart);
-						foundationsTarPoss.Add (blk);
-						foundationsTarPoss.Add (diam);
+						foundationsTarPoss.Add (leftPos);
+						foundationsTarPoss.Add (topPos);
+						foundationsTarPoss.Add (rightPos);
+						foundationsTarPoss.Add (bottomPos);
 						float delayTime = 0.01f;
 						float duration  = 0.8f;
 						m_vecRotation.Clear ();
@@ -537,16 +537,16 @@ namespace Klondike
 				// Each card moves to the next card's current spot and the last wraps to the first.
 				// The last tween restarts the loop, and each lap is 4% faster, down to a minimum
 				// of 0.1s.
-				Card c1 = m_vecRotation [(i+1)%(m_vecRotation.Count)];
+				Card next = m_vecRotation [(i+1)%(m_vecRotation.Count)];
 				if (i == m_vecRotation.Count - 1) 
 				{
-					c.trans.DOLocalMove (c1.trans.localPosition, m_rotationInterval).SetEase(Ease.Linear).OnComplete(delegate() {
+					c.trans.DOLocalMove (next.trans.localPosition, m_rotationInterval).SetEase(Ease.Linear).OnComplete(delegate() {
 						cardsRotationEt();
 					});
 				} 
 				else 
 				{
-					c.trans.DOLocalMove (c1.trans.localPosition, m_rotationInterval).SetEase(Ease.Linear);
+					c.trans.DOLocalMove (next.trans.localPosition, m_rotationInterval).SetEase(Ease.Linear);
 				}
 			}
 			m_rotationInterval *= 0.96f;
@@ -700,7 +700,7 @@ namespace Klondike
 			if (m_vecCardSel.Count > 0) 
 			{
 				Card firstC = m_vecCardSel [0];
-				cardArr arr = m_tableaus [tableauX];
+				cardArr tableau = m_tableaus [tableauX];
 				vectorArr pos = getTableauPos (tableauX);
 				// The first selected card goes to the column's next free slot. Any cards below it
 				// follow kCardSpace lower each.
@@ -719,7 +719,7 @@ namespace Klondike
 					{
 						m_vecCardSel [i].tarPos = m_vecCardSel [i - 1].tarPos + new Vector2 (0, -kCardSpace);
 					}
-					arr.Add (m_vecCardSel [i]);
+					tableau.Add (m_vecCardSel [i]);
 				}
 				m_drawCardSeq = 0;
 			}
@@ -782,30 +782,30 @@ namespace Klondike
 
 		bool isCardInTableauInSeq(IntVector2 tableauIndex)
 		{
-			bool yes = true;
+			bool result = true;
 			if (tableauIndex.x >= 0 && tableauIndex.y >= 0) 
 			{
-				cardArr arr = m_tableaus [tableauIndex.x];
-				int card = arr[tableauIndex.y].card;
-				for (int i = tableauIndex.y + 1; i < arr.Count; i++) 
+				cardArr tableau = m_tableaus [tableauIndex.x];
+				int card = tableau[tableauIndex.y].card;
+				for (int i = tableauIndex.y + 1; i < tableau.Count; i++) 
 				{
-					int card2 = arr [i].card;
-					if (getSymbol(card2) == getSymbol(card) - 1 && isSuitVary (card, card2)) 
+					int next = tableau [i].card;
+					if (getSymbol(next) == getSymbol(card) - 1 && isSuitVary (card, next)) 
 					{
-						card = card2;
+						card = next;
 					}
 					else
 					{
-						yes = false;
+						result = false;
 						break;
 					}
 				}
 			} 
 			else 
 			{
-				yes = false;
+				result = false;
 			}
-			return yes;
+			return result;
 		}
 
 		void touchBegan(Vector2 screenPos)
@@ -815,7 +815,7 @@ namespace Klondike
 			m_touchMoved = false;
 			m_touchOriPos = screenPos;
 			if (m_state == eState.State_Playing) {
-				Card theCard = null;
+				Card selCard = null;
 				foreach (Card c in m_vecAllCard) 
 				{
 					if (!isTransformTweening (c.trans) && RectTransformUtility.RectangleContainsScreenPoint (c.trans, screenPos, m_camera)) 
@@ -823,38 +823,38 @@ namespace Klondike
 						// Among overlapping face-up cards under the touch, the one with the
 						// highest getPriority wins. Cards still tweening are skipped so an
 						// in-flight card cannot be grabbed.
-						if (theCard == null || c.getPriority () > theCard.getPriority ()) 
+						if (selCard == null || c.getPriority () > selCard.getPriority ()) 
 						{
 							if (c.isFront) {
-								theCard = c;
+								selCard = c;
 							}
 						}
 					}
 				}
-				if (theCard != null) 
+				if (selCard != null) 
 				{
-					Debug.Log (Utility.boundingRect (theCard.trans) + " " + theCard.trans.localPosition);
-					if (cardInWasteIndex (theCard.card) != -1) 
+					Debug.Log (Utility.boundingRect (selCard.trans) + " " + selCard.trans.localPosition);
+					if (cardInWasteIndex (selCard.card) != -1) 
 					{
 						// Touching any waste card selects only the top of the waste.
 						m_vecCardSel.Add (m_waste [m_waste.Count - 1]);
 					}
-					else if(cardInFoundationIndex(theCard.card)!=-1)
+					else if(cardInFoundationIndex(selCard.card)!=-1)
 					{
-						m_vecCardSel.Add(theCard);
+						m_vecCardSel.Add(selCard);
 					}
 					else 
 					{
-						IntVector2 ind = cardInTableauIndex (theCard.card);
+						IntVector2 iT = cardInTableauIndex (selCard.card);
 						// A tableau card can be picked up only if the cards below it form an
 						// alternating-colour descending run. The selection then includes every
 						// card down to the bottom.
-						if (isCardInTableauInSeq (ind)) 
+						if (isCardInTableauInSeq (iT)) 
 						{
-							cardArr arr = m_tableaus [ind.x];
-							for (int i = ind.y; i < arr.Count; i++) 
+							cardArr tableau = m_tableaus [iT.x];
+							for (int i = iT.y; i < tableau.Count; i++) 
 							{
-								m_vecCardSel.Add (arr [i]);
+								m_vecCardSel.Add (tableau [i]);
 							} 
 						}
 					}
@@ -930,39 +930,39 @@ namespace Klondike
 				m_scoreThisMove = 0;
 				cardArr lastCardSel = new cardArr ();
 				m_isFromFoundationToFoundation = false;
-				bool just1 = (1 == m_vecCardSel.Count);
-				Card     theCard  = m_vecCardSel [0];
-				int      iW       = cardInWasteIndex (theCard.card);
-				int      iF       = cardInFoundationIndex (theCard.card);
-				IntVector2 iT     = cardInTableauIndex (theCard.card);
-				int      f        = -1;
-				if (just1) 
+				bool singleCard = (1 == m_vecCardSel.Count);
+				Card     selCard  = m_vecCardSel [0];
+				int      iW       = cardInWasteIndex (selCard.card);
+				int      iF       = cardInFoundationIndex (selCard.card);
+				IntVector2 iT     = cardInTableauIndex (selCard.card);
+				int      fitFoundation = -1;
+				if (singleCard) 
 				{
-					f = canCardMoveToFoundationIndex (theCard);
+					fitFoundation = canCardMoveToFoundationIndex (selCard);
 				}
-				List<int> iTs = canCardMoveToTableauIndex (theCard);
+				List<int> fitTableaus = canCardMoveToTableauIndex (selCard);
 				bool moved = false;
 				// A tap prefers a foundation, then the first non-empty tableau that accepts the
 				// card, and only then an empty column.
 				if (!m_touchMoved) 
 				{
-					if (f >= 0 && iF==-1) 
+					if (fitFoundation >= 0 && iF==-1) 
 					{
 						moved = true;
-						moveSelCardToFoundation (f);
+						moveSelCardToFoundation (fitFoundation);
 					} 
-					else if (iTs.Count>0) 
+					else if (fitTableaus.Count>0) 
 					{
 						moved = true;
-						int _i = 0;
-						for (int i = 0; i < iTs.Count; i++) 
+						int firstNonEmpty = 0;
+						for (int i = 0; i < fitTableaus.Count; i++) 
 						{
-							if (m_tableaus [iTs [i]].Count > 0) {
-								_i = i;
+							if (m_tableaus [fitTableaus [i]].Count > 0) {
+								firstNonEmpty = i;
 								break;
 							}
 						}
-						moveSelCardsToTableau(iTs[_i]);
+						moveSelCardsToTableau(fitTableaus[firstNonEmpty]);
 					}
 					if (moved) 
 					{
@@ -971,81 +971,81 @@ namespace Klondike
 				} 
 				else 
 				{
-					int maxCan = -1;
+					int maxTableauIdx = -1;
 					double maxRatio = 0;
-					Rect theCardRect = Utility.boundingRect (theCard.trans);
-					for (int i = 0; i < iTs.Count; i++) 
+					Rect selCardRect = Utility.boundingRect (selCard.trans);
+					for (int i = 0; i < fitTableaus.Count; i++) 
 					{
-						Rect r = Rect.zero;
-						cardArr arr = m_tableaus [iTs[i]];
-						int idx = -1;
-						if (arr.Count == 0) 
+						Rect targetRect = Rect.zero;
+						cardArr tableau = m_tableaus [fitTableaus[i]];
+						int topCard = -1;
+						if (tableau.Count == 0) 
 						{
-							r = Utility.boundingRect (m_transform_tableaus [iTs[i]]);
+							targetRect = Utility.boundingRect (m_transform_tableaus [fitTableaus[i]]);
 						} 
 						else 
 						{
-							Card c = arr [arr.Count - 1];
-							idx = c.card;
-							r = Utility.boundingRect (c.trans);
+							Card c = tableau [tableau.Count - 1];
+							topCard = c.card;
+							targetRect = Utility.boundingRect (c.trans);
 						}
-						if (theCardRect.Overlaps (r)) 
+						if (selCardRect.Overlaps (targetRect)) 
 						{
-							bool Ok = false;
-							if (idx == -1 || (getSymbol (theCard.card) == getSymbol (idx) - 1 && isSuitVary (idx, theCard.card))) 
+							bool fits = false;
+							if (topCard == -1 || (getSymbol (selCard.card) == getSymbol (topCard) - 1 && isSuitVary (topCard, selCard.card))) 
 							{
-								Ok = true;
+								fits = true;
 							}
-							if (Ok) 
+							if (fits) 
 							{
-								Rect u = Utility.unionRect (theCardRect, r);
+								Rect unionRect = Utility.unionRect (selCardRect, targetRect);
 								// Among the overlapping valid targets, the one whose union with
 								// the card has the smallest area wins, meaning the closest
 								// overlap.
-								double ratio = 1 / (u.size.x * u.size.y);
+								double ratio = 1 / (unionRect.size.x * unionRect.size.y);
 								if(ratio>maxRatio)
 								{
 									maxRatio = ratio;
-									maxCan = iTs [i];
+									maxTableauIdx = fitTableaus [i];
 								}
 							}
 						}
 					}
-					if (maxCan >= 0)
+					if (maxTableauIdx >= 0)
 					{
 						moved = true;
-						moveSelCardsToTableau (maxCan);
+						moveSelCardsToTableau (maxTableauIdx);
 					}
-					else if(!moved && just1)
+					else if(!moved && singleCard)
 					{
 						int maxFoundationsIdx = -1;
 						maxRatio = 0;
 						for(int i=0;i<FC_Size_Foundations;i++)
 						{
-							List<Card> arr = m_foundations [i];
-							Rect r = Utility.boundingRect (m_transform_foundations [i]);
-							if(theCardRect.Overlaps (r))
+							List<Card> foundation = m_foundations [i];
+							Rect targetRect = Utility.boundingRect (m_transform_foundations [i]);
+							if(selCardRect.Overlaps (targetRect))
 							{
-								bool Ok = false;
-								if (arr.Count == 0)
+								bool fits = false;
+								if (foundation.Count == 0)
 								{
-									if(getSymbol(theCard.card)==1)
+									if(getSymbol(selCard.card)==1)
 									{
-										Ok = true;
+										fits = true;
 									}
 								}
 								else
 								{
-									int idx = arr [arr.Count - 1].card;
-									if (getSuit (idx) == getSuit (theCard.card) && getSymbol (theCard.card) == getSymbol (idx) + 1)
+									int topCard = foundation [foundation.Count - 1].card;
+									if (getSuit (topCard) == getSuit (selCard.card) && getSymbol (selCard.card) == getSymbol (topCard) + 1)
 									{
-										Ok = true;
+										fits = true;
 									}
 								}
-								if (Ok) 
+								if (fits) 
 								{
-									Rect u = Utility.unionRect (theCardRect, r);
-									double ratio = 1 / (u.size.x * u.size.y);
+									Rect unionRect = Utility.unionRect (selCardRect, targetRect);
+									double ratio = 1 / (unionRect.size.x * unionRect.size.y);
 									if(ratio>maxRatio)
 									{
 										maxRatio = ratio;
@@ -1069,7 +1069,7 @@ namespace Klondike
 				{
 					// Every move string ends with a one-letter source tag: f (foundation), w
 					// (waste) or t (tableau). Draws are recorded separately as "n s".
-					string move = string.Format ("{0}", theCard.card);
+					string move = string.Format ("{0}", selCard.card);
 					move += " ";
 					if (iF != -1) 
 					{  
@@ -1089,17 +1089,17 @@ namespace Klondike
 					}
 					else if(iT.x!=-1 && iT.y!=-1)
 					{
-						cardArr arr = m_tableaus [iT.x];
+						cardArr tableau = m_tableaus [iT.x];
 						foreach(Card c in m_vecCardSel)
 						{
-							arr.Remove (c);
+							tableau.Remove (c);
 						}
-						bool isF = false;
-						if (arr.Count > 0) 
+						bool wasFront = false;
+						if (tableau.Count > 0) 
 						{
-							isF = arr [arr.Count - 1].isFront;
-							arr [arr.Count - 1].flip (true, true);
-							if (!isF) 
+							wasFront = tableau [tableau.Count - 1].isFront;
+							tableau [tableau.Count - 1].flip (true, true);
+							if (!wasFront) 
 							{
 								m_scoreThisMove += kStepScore_TurnTableauCard;
 							}
@@ -1107,7 +1107,7 @@ namespace Klondike
 						// Tableau moves are recorded as "card (column,row)count wasFaceUp t".
 						// rollBack parses this exact layout, so the format and the later Split('
 						// ') must change together.
-						move += string.Format ("({0},{1}){2} {3} t", iT.x, iT.y, m_vecCardSel.Count, isF);
+						move += string.Format ("({0},{1}){2} {3} t", iT.x, iT.y, m_vecCardSel.Count, wasFront);
 					}
 					m_moves.Add (move);
 				} 
@@ -1150,28 +1150,28 @@ namespace Klondike
 			// after an undo has turned one back.
 			if (!m_autoComHasChecked) 
 			{
-				bool canAllFlip = true;
+				bool allFaceUp = true;
 				foreach (List<Card> tab in m_tableaus) 
 				{
 					foreach (Card c in tab) 
 					{
 						if (!c.isFront) 
 						{
-							canAllFlip = false;
+							allFaceUp = false;
 							break;
 						}
 					}
-					if (!canAllFlip) 
+					if (!allFaceUp) 
 					{
 						break;
 					}
 				}
-				if (canAllFlip) 
+				if (allFaceUp) 
 				{
 					m_autoComHasChecked = true;
-					List<string> arr = new List<string> ();
-					arr.Add (Global.getInstance().getString ("AutoCom"));
-					m_bottomMenu.show (arr, autoComBottomMenuCB, Global.getInstance().getString ("AutoComTitle"), false);
+					List<string> titles = new List<string> ();
+					titles.Add (Global.getInstance().getString ("AutoCom"));
+					m_bottomMenu.show (titles, autoComBottomMenuCB, Global.getInstance().getString ("AutoComTitle"), false);
 				}
 			}
 		}
@@ -1205,56 +1205,56 @@ namespace Klondike
 		/// </summary>
 		void autoComSch()
 		{
-			bool tabFD = false;
+			bool moved = false;
 			foreach (List<Card> tab in m_tableaus) 
 			{
 				if (tab.Count > 0) 
 				{
 					Card c = tab [tab.Count-1];
-					int f = canCardMoveToFoundationIndex (c);
-					if (f != -1) 
+					int fitFoundation = canCardMoveToFoundationIndex (c);
+					if (fitFoundation != -1) 
 					{
 						c.trans.SetAsLastSibling ();
 						m_vecCardSel.Add (c);
-						moveSelCardToFoundation (f);
+						moveSelCardToFoundation (fitFoundation);
 						tab.Remove (c);
 						moveAndFreeSelCards ();
 						addOneMove ();
 						addScore (m_scoreThisMove);
 						Invoke ("autoComSch", 0.2f);
-						tabFD = true;
+						moved = true;
 						break;
 					}
 				}
 			}
-			if(!tabFD && m_waste.Count>0)
+			if(!moved && m_waste.Count>0)
 			{
 				Card c = m_waste [m_waste.Count - 1];
-				int f = canCardMoveToFoundationIndex (c);
-				if (f != -1) 
+				int fitFoundation = canCardMoveToFoundationIndex (c);
+				if (fitFoundation != -1) 
 				{
 					c.trans.SetAsLastSibling ();
 					m_vecCardSel.Add (c);
-					moveSelCardToFoundation (f);
+					moveSelCardToFoundation (fitFoundation);
 					m_waste.Remove (c);
 					moveAndFreeSelCards ();
 					addOneMove ();
 					addScore (m_scoreThisMove);
 					Invoke ("autoComSch", 0.2f);
-					tabFD = true;
+					moved = true;
 				}
 			}
-			if(!tabFD)
+			if(!moved)
 			{
-				int number = 0;
-				foreach(List<Card> ff in m_foundations)
+				int cardsInFoundations = 0;
+				foreach(List<Card> foundation in m_foundations)
 				{
-					foreach(Card c in ff)
+					foreach(Card c in foundation)
 					{
-						number++;
+						cardsInFoundations++;
 					}
 				}
-				if(number>=52)
+				if(cardsInFoundations>=52)
 				{
 					return;
 				}
@@ -1266,21 +1266,21 @@ namespace Klondike
 
 		void addOneMove()
 		{
-			int mu = int.Parse (m_movesUsed);
-			mu++;
-			m_movesUsed = mu.ToString ();
+			int movesUsed = int.Parse (m_movesUsed);
+			movesUsed++;
+			m_movesUsed = movesUsed.ToString ();
 			m_labelMoves.text = m_movesUsed;
 		}
         
 		void addScore(int sPoints)
 		{
-			int s = int.Parse (m_score);
-			s += sPoints;
+			int score = int.Parse (m_score);
+			score += sPoints;
 			// The score never goes below zero. Example: 40 minus 100 for a recycle gives 0.
-			if (s < 0) {
-				s = 0;
+			if (score < 0) {
+				score = 0;
 			}
-			m_score = s.ToString ();
+			m_score = score.ToString ();
 			m_labelScore.text = m_score;
 		}
         
@@ -1304,9 +1304,9 @@ namespace Klondike
 		void cardMoveFin(Card movedCard)
 		{
 			bool reach = false;
-			foreach(cardArr arr in m_foundations)
+			foreach(cardArr foundation in m_foundations)
 			{
-				reach = arr.Contains (movedCard);
+				reach = foundation.Contains (movedCard);
 				if(reach)
 				{
 					break;
@@ -1382,15 +1382,15 @@ namespace Klondike
 					}
 					if (dc > 0)
 					{
-						cardArr arr = new cardArr ();
+						cardArr drawn = new cardArr ();
 						for(int i=0;i<dc;i++)
 						{
 							// Cards are taken from the end of the stock, so the last stock entry
 							// is its top.
 							Card c = m_stock[m_stock.Count-1-i];
-							arr.Add (c);
+							drawn.Add (c);
 						}
-						foreach (Card c in arr) 
+						foreach (Card c in drawn) 
 						{
 							m_waste.Add (c);
 							m_stock.Remove (c);
@@ -1419,8 +1419,8 @@ namespace Klondike
 							c.tarPos = m_transform_stock.localPosition;
 							c.trans.DOLocalMove (c.tarPos, 0.3f).SetEase (Ease.OutSine);
 						}
-						bool z = hintGlow (false);
-						if (!z)
+						bool hasMove = hintGlow (false);
+						if (!hasMove)
 						{
 							m_toast.show (Global.getInstance().getString ("NoAvailableMove"),m_statusPanel.mIsUp?88:0);
 						}
@@ -1450,19 +1450,19 @@ namespace Klondike
 				string[] parts = move.Split (' ');
 				if (parts.Length > 0)
 				{
-					string tar = parts [parts.Length - 1];
-					if("s"==tar)
+					string tag = parts [parts.Length - 1];
+					if("s"==tag)
 					{
 						int dc = int.Parse (parts [0]);
 						if (dc > 0) 
 						{
-							cardArr arr = new cardArr ();
+							cardArr drawn = new cardArr ();
 							for(int i=0;i<dc;i++)
 							{
 								Card c = m_waste[m_waste.Count-1-i];
-								arr.Add (c);
+								drawn.Add (c);
 							}
-							foreach (Card c in arr) 
+							foreach (Card c in drawn) 
 							{
 								m_waste.Remove (c);
 								m_stock.Add (c);
@@ -1493,17 +1493,17 @@ namespace Klondike
 						int  iW       = cardInWasteIndex (cardVal);
 						IntVector2 iT = cardInTableauIndex(cardVal);
 						string from   = parts [1];
-						if ("f"==tar) 
+						if ("f"==tag) 
 						{
-							int count = int.Parse (from);
-							Vector2 tarPos = m_transform_foundations [count].localPosition;
+							int fromFoundation = int.Parse (from);
+							Vector2 tarPos = m_transform_foundations [fromFoundation].localPosition;
 							if (iT.x >= 0 && iT.y >= 0) 
 							{
-								cardArr arr = m_tableaus [iT.x];
-								arr.Remove (card);
-								if (arr.Count > 0) 
+								cardArr tableau = m_tableaus [iT.x];
+								tableau.Remove (card);
+								if (tableau.Count > 0) 
 								{
-									arr [arr.Count - 1].flip (true, true);
+									tableau [tableau.Count - 1].flip (true, true);
 								}
 								m_scoreThisMove += kStepScore_ToFoundation;
 							} 
@@ -1514,27 +1514,27 @@ namespace Klondike
 							} 
 							else if (iF >= 0)
 							{
-								cardArr arr = m_foundations [iF];
-								if (arr.Count > 0) 
+								cardArr foundation = m_foundations [iF];
+								if (foundation.Count > 0) 
 								{
-									arr.Remove (card);
+									foundation.Remove (card);
 								}
 								m_isFromFoundationToFoundation = true;
 							}
-							m_foundations [count].Add (card);
+							m_foundations [fromFoundation].Add (card);
 							card.trans.SetAsLastSibling ();
 							card.tarPos = tarPos;
 							card.trans.DOLocalMove (card.tarPos, 0.2f).SetEase (Ease.InOutSine);
 						}
-						else if("w"==tar)
+						else if("w"==tag)
 						{
 							if (iT.x >= 0 && iT.y >= 0) 
 							{
-								cardArr arr = m_tableaus [iT.x];
-								arr.Remove (card);
-								if (arr.Count > 0) 
+								cardArr tableau = m_tableaus [iT.x];
+								tableau.Remove (card);
+								if (tableau.Count > 0) 
 								{
-									arr [arr.Count - 1].flip (true, true);
+									tableau [tableau.Count - 1].flip (true, true);
 								}
 								m_scoreThisMove -= kStepScore_WasteToTableau;
 							} 
@@ -1544,10 +1544,10 @@ namespace Klondike
 							} 
 							else if (iF >= 0)
 							{
-								cardArr arr = m_foundations [iF];
-								if (arr.Count > 0) 
+								cardArr foundation = m_foundations [iF];
+								if (foundation.Count > 0) 
 								{
-									arr.Remove (card);
+									foundation.Remove (card);
 								}
 								m_scoreThisMove -= kStepScore_ToFoundation;
 							}
@@ -1555,38 +1555,38 @@ namespace Klondike
 							card.trans.SetAsLastSibling ();
 							syncWastes (true);
 						}
-						else if("t"==tar)
+						else if("t"==tag)
 						{
 							// parts[2] is whether the card left uncovered by the move was already
 							// face up. Undo restores that face, and removes the turn-card score
 							// when the move turned it.
-							bool flip   = bool.Parse (parts [2]);
+							bool wasFront = bool.Parse (parts [2]);
 							int left = from.IndexOf ("(");
 							if (left != -1) 
 							{
 								int right = from.IndexOf (")");
 								string[] xy = from.Substring (left + 1, right - (left + 1)).Split (',');
-								IntVector2 arrXY = new IntVector2 (int.Parse (xy [0]), int.Parse (xy [1]));
-								cardArr srcArray = m_tableaus [arrXY.x];
+								IntVector2 srcXY = new IntVector2 (int.Parse (xy [0]), int.Parse (xy [1]));
+								cardArr srcTableau = m_tableaus [srcXY.x];
 								// The number after ')' is how many cards moved together. They are
 								// taken from the current column starting at the moved card's row.
 								int count = int.Parse (from.Substring (right + 1, from.Length - (right + 1)));
 								cardArr cardInHand = new cardArr ();
 								if (iT.x >= 0 && iT.y >= 0) 
 								{
-									cardArr arr = m_tableaus [iT.x];
+									cardArr tableau = m_tableaus [iT.x];
 									for (int i = 0; i < count; i++) 
 									{
-										int r = iT.y + i;
-										cardInHand.Add (arr [r]);
+										int row = iT.y + i;
+										cardInHand.Add (tableau [row]);
 									}
 									foreach (Card c in cardInHand) 
 									{
-										arr.Remove (c);
+										tableau.Remove (c);
 									}
-									if (arr.Count > 0) 
+									if (tableau.Count > 0) 
 									{
-										arr [arr.Count - 1].flip (true, true);
+										tableau [tableau.Count - 1].flip (true, true);
 									}
 								} 
 								else if (iW >= 0) 
@@ -1598,27 +1598,27 @@ namespace Klondike
 								else if (iF >= 0)
 								{
 									cardInHand.Add(card);
-									cardArr arr = m_foundations [iF];
-									if (arr.Count > 0) 
+									cardArr foundation = m_foundations [iF];
+									if (foundation.Count > 0) 
 									{
-										arr.Remove (card);
+										foundation.Remove (card);
 									}
 									m_scoreThisMove += kStepScore_FoundationToTableau;
 								}
-								if(srcArray.Count>0)
+								if(srcTableau.Count>0)
 								{
-									srcArray [srcArray.Count - 1].flip (flip, true);
+									srcTableau [srcTableau.Count - 1].flip (wasFront, true);
 									// Undo takes the turn bonus off when the card was face down, as the
 									// move turned it; a face-up card earned none. The running total can
 									// still be pulled up by the later clamp at zero in addScore.
-									m_scoreThisMove -= flip ? 0 : kStepScore_TurnTableauCard;
+									m_scoreThisMove -= wasFront ? 0 : kStepScore_TurnTableauCard;
 								}
 								Vector2 pos;
-								vectorArr arr2 = getTableauPos (arrXY.x);
-								pos = arr2 [arr2.Count - 1];
+								vectorArr tableauPos = getTableauPos (srcXY.x);
+								pos = tableauPos [tableauPos.Count - 1];
 								foreach (Card c in cardInHand) 
 								{
-									srcArray.Add (c);
+									srcTableau.Add (c);
 									c.trans.SetAsLastSibling ();
 									c.tarPos = pos;
 									c.trans.DOLocalMove (c.tarPos, 0.2f).SetEase (Ease.InOutSine);
@@ -1659,26 +1659,26 @@ namespace Klondike
 		{
 			for (int i = 0; i < m_waste.Count; i++) 
 			{
-				int j = 0;
+				int slot = 0;
 				// Only the top three waste cards fan out: the top card sits at +kWasteSpace, the
 				// next at 0, and all others stack at -kWasteSpace. With two cards they take -35
 				// and 0.
 				if (m_waste.Count >= 3)
 				{
 					if (i == m_waste.Count - 1) {
-						j = 2;
+						slot = 2;
 					} else if (i == m_waste.Count - 2) {
-						j = 1;
+						slot = 1;
 					}
 				} 
 				else if(m_waste.Count == 2)
 				{
 					if (i == m_waste.Count-1) 
 					{
-						j = 1;
+						slot = 1;
 					}
 				}
-				Vector2 pos = new Vector2 (m_transform_waste.localPosition.x + (j - 1) * kWasteSpace, m_transform_waste.localPosition.y);
+				Vector2 pos = new Vector2 (m_transform_waste.localPosition.x + (slot - 1) * kWasteSpace, m_transform_waste.localPosition.y);
 				Card wc = m_waste [i];
 				wc.tarPos = pos;
 				wc.flip (true, false);
@@ -1714,10 +1714,10 @@ namespace Klondike
 			m_gameLeastDrawCardsOnce = Global.getInstance ().drawCardsOnce;
 			FreeCellDealer dealer = new FreeCellDealer (Global.getInstance ().m_gameCode);
 			m_labelCode.text = Global.getInstance ().m_gameCode.ToString ();
-			int k = 0;
-			int l = 0;
-			// Cards are taken from the end of the dealer's array. Tableau column k gets one card
-			// per pass starting at column l, so the columns end up holding 1..7 cards (28 in all)
+			int column = 0;
+			int startColumn = 0;
+			// Cards are taken from the end of the dealer's array. Each pass deals one card to every
+			// column from startColumn on, so the columns end up holding 1..7 cards (28 in all)
 			// and the other 24 go to the stock.
 			for (int i = 51; i >= 0; i--) 
 			{
@@ -1734,19 +1734,19 @@ namespace Klondike
 					c.trans_cardF.GetComponent<Image> ().color = Color.white;
 					m_vecAllCard.Add (c);
 					c.trans.gameObject.SetActive (false);
-					if (l >= FC_Size_Tableaus) 
+					if (startColumn >= FC_Size_Tableaus) 
 					{
 						m_stock.Add (c);
 					}
 					else
 					{
-						m_tableaus[k].Add(c);
-						k++;
+						m_tableaus[column].Add(c);
+						column++;
 						// After each pass the start column moves right by one. Example: pass 0
-						// fills columns 0-6, pass 1 fills 1-6, and so on until l reaches 7.
-						if (k >= 7) {
-							l++;
-							k = l;
+						// fills columns 0-6, pass 1 fills 1-6, and so on until startColumn reaches 7.
+						if (column >= 7) {
+							startColumn++;
+							column = startColumn;
 						}
 					} 
 				}
@@ -1774,16 +1774,16 @@ namespace Klondike
 			{
 				for(int i=0;i<FC_Size_Tableaus;i++)
 				{
-					cardArr arr = m_tableaus[i];
-					if (j < arr.Count) 
+					cardArr tableau = m_tableaus[i];
+					if (j < tableau.Count) 
 					{
-						vectorArr vr = getTableauPos (i);
+						vectorArr tableauPos = getTableauPos (i);
 						Card card = m_tableaus[i][j];
 						resetCard (card);
-						card.tarPos = vr[j];
+						card.tarPos = tableauPos[j];
 						Tween t =card.trans.DOLocalMove (card.tarPos, 0.4f).SetDelay(delayTime).SetEase(Ease.OutSine);
 						delayTime+=0.02f;
-						if(j==arr.Count-1)
+						if(j==tableau.Count-1)
 						{
 							t.OnComplete (delegate {
 								card.flip (true,true);
@@ -1818,18 +1818,18 @@ namespace Klondike
 
 		vectorArr getTableauPos(int tIdx)
 		{
-			cardArr tmp = m_tableaus [tIdx];
+			cardArr tableau = m_tableaus [tIdx];
 			vectorArr ret = new vectorArr ();
-			Vector2 v2 = m_transform_tableaus [tIdx].localPosition;
-			ret.Add (v2);
-			for (int i = 0; i < tmp.Count; i++) 
+			Vector2 pos = m_transform_tableaus [tIdx].localPosition;
+			ret.Add (pos);
+			for (int i = 0; i < tableau.Count; i++) 
 			{
-				Card c = tmp [i];
+				Card c = tableau [i];
 				// Face-down cards are stacked closer together (18) than face-up ones (42). The
 				// returned list has Count+1 entries, and its last entry is the slot for the next
 				// card.
-				v2.y -= c.isFront?kCardSpace:kCardSpaceCondense;
-				ret.Add (v2);
+				pos.y -= c.isFront?kCardSpace:kCardSpaceCondense;
+				ret.Add (pos);
 			}
 			return ret;
 		}
@@ -1837,11 +1837,11 @@ namespace Klondike
 		cardArr getTableauFirstCards()
 		{
 			cardArr ret = new cardArr ();
-			foreach(cardArr arr in m_tableaus)
+			foreach(cardArr tableau in m_tableaus)
 			{
-				if (arr.Count > 0) 
+				if (tableau.Count > 0) 
 				{
-					ret.Add (arr [arr.Count - 1]);
+					ret.Add (tableau [tableau.Count - 1]);
 				} 
 				else 
 				{
@@ -1854,17 +1854,17 @@ namespace Klondike
 		public bool hintGlow(bool bGlow=true)
 		{
 			m_hintingCards.Clear ();
-			cardArr cardsUpdate = new cardArr ();
+			cardArr topCards = new cardArr ();
 			if (m_waste.Count > 0) {
-				cardsUpdate.Add (m_waste [m_waste.Count - 1]);		
+				topCards.Add (m_waste [m_waste.Count - 1]);		
 			}
-			foreach(cardArr arr in m_tableaus)
+			foreach(cardArr tableau in m_tableaus)
 			{
-				if (arr.Count > 0) {
-					cardsUpdate.Add (arr [arr.Count - 1]);
+				if (tableau.Count > 0) {
+					topCards.Add (tableau [tableau.Count - 1]);
 				}
 			}
-			foreach(Card c in cardsUpdate)
+			foreach(Card c in topCards)
 			{
 				if (canCardMoveToFoundationIndex(c)!=-1) 
 				{
@@ -1883,17 +1883,17 @@ namespace Klondike
 				}
 				if (wcard != null) 
 				{
-					List<int> iss = canCardMoveToTableauIndex (wcard);
-					if (iss.Count > 0) 
+					List<int> fitTableaus = canCardMoveToTableauIndex (wcard);
+					if (fitTableaus.Count > 0) 
 					{
 						m_hintingCards.Add (wcard);
 					}
 				}
-				cardArr firstC = getTableauFirstCards();
-				foreach (cardArr arr in m_tableaus) 
+				cardArr firstCards = getTableauFirstCards();
+				foreach (cardArr tableau in m_tableaus) 
 				{
 					bool add = false;
-					foreach (Card c in arr) 
+					foreach (Card c in tableau) 
 					{
 						if (add) 
 						{
@@ -1901,14 +1901,14 @@ namespace Klondike
 						}
 						else if (c.isFront) 
 						{
-							foreach (Card fc in firstC) 
+							foreach (Card fc in firstCards) 
 							{
-								// q is the card's position in its column. A king at q==0 already
+								// row is the card's position in its column. A king at row==0 already
 								// heads an empty column, so moving it gains nothing.
-								int q = arr.IndexOf (c);
+								int row = tableau.IndexOf (c);
 								if (fc == null) 
 								{
-									if (getSymbol (c.card) == 13 && q!=0) 
+									if (getSymbol (c.card) == 13 && row!=0) 
 									{
 										m_hintingCards.Add (c);
 										add = true;
@@ -1916,18 +1916,18 @@ namespace Klondike
 								}
 								else if (getSymbol (c.card) == getSymbol (fc.card) - 1 && isSuitVary (c.card, fc.card)) 
 								{
-									bool flag = true;
-									if (q > 0) 
+									bool useful = true;
+									if (row > 0) 
 									{
-										Card lastC = arr [q - 1];
+										Card above = tableau [row - 1];
 										// Skips a hint that would only swap the card onto an
 										// equal-ranked card while the card above stays stuck.
-										if (lastC.isFront && getSymbol (lastC.card) == getSymbol (fc.card) && canCardMoveToFoundationIndex (lastC) == -1) 
+										if (above.isFront && getSymbol (above.card) == getSymbol (fc.card) && canCardMoveToFoundationIndex (above) == -1) 
 										{
-											flag = false;
+											useful = false;
 										}
 									}
-									if (flag) 
+									if (useful) 
 									{
 										m_hintingCards.Add (c);
 										add = true;
@@ -1979,8 +1979,8 @@ namespace Klondike
 			List<int> ret = new List<int> ();
 			for (int i = 0; i < FC_Size_Tableaus; i++) 
 			{
-				cardArr arr = m_tableaus [i];
-				if(arr.Count==0)
+				cardArr tableau = m_tableaus [i];
+				if(tableau.Count==0)
 				{
 					if(getSymbol(tarCard.card)==13)
 					{
@@ -1989,7 +1989,7 @@ namespace Klondike
 				}
 				else
 				{
-					Card c = arr [arr.Count - 1];
+					Card c = tableau [tableau.Count - 1];
 					if (getSymbol (tarCard.card) == getSymbol (c.card) - 1 && isSuitVary (tarCard.card, c.card))
 					{
 						ret.Add(i);
@@ -2044,18 +2044,18 @@ namespace Klondike
 
 		RectTransform getCardTransform(int card)
 		{
-			string s = getSymbol (card).ToString () + getSuit (card);
-			RectTransform trans = m_transform_card.Find (s) as RectTransform;
+			string name = getSymbol (card).ToString () + getSuit (card);
+			RectTransform trans = m_transform_card.Find (name) as RectTransform;
 			return trans;
 		}
 
 		bool isSuitVary(int card1,int card2)
 		{
-			char s1 = getSuit (card1);
-			char s2 = getSuit (card2);
-			bool b1 = (s1 == 'd') || (s1 == 'h');
-			bool b2 = (s2 == 'd') || (s2 == 'h');
-			return !(b1 == b2);
+			char suit1 = getSuit (card1);
+			char suit2 = getSuit (card2);
+			bool red1 = (suit1 == 'd') || (suit1 == 'h');
+			bool red2 = (suit2 == 'd') || (suit2 == 'h');
+			return !(red1 == red2);
 		}
 
 		void save()
@@ -2065,36 +2065,36 @@ namespace Klondike
 				BufferSonic buff = new BufferSonic();
 				for(int i=0;i<FC_Size_Foundations;i++)
 				{
-					List<int> vr = new List<int> ();
+					List<int> cards = new List<int> ();
 					foreach(Card c in m_foundations[i])
 					{
-						vr.Add(c.card);
+						cards.Add(c.card);
 					}
-					buff.WriteIntVector (vr);
+					buff.WriteIntVector (cards);
 				}
-				List<int> vrW = new List<int> ();
+				List<int> wasteCards = new List<int> ();
 				foreach(Card c in m_waste)
 				{
-					vrW.Add(c.card);
+					wasteCards.Add(c.card);
 				}
-				buff.WriteIntVector (vrW);
-				List<int> vrSTK = new List<int> ();
+				buff.WriteIntVector (wasteCards);
+				List<int> stockCards = new List<int> ();
 				foreach(Card c in m_stock)
 				{
-					vrSTK.Add(c.card);
+					stockCards.Add(c.card);
 				}
-				buff.WriteIntVector (vrSTK);
+				buff.WriteIntVector (stockCards);
 				for(int i=0;i<FC_Size_Tableaus;i++)
 				{
-					List<int> vr = new List<int> ();
+					List<int> cards = new List<int> ();
 					foreach(Card c in m_tableaus[i])
 					{
-						vr.Add(c.card);
+						cards.Add(c.card);
 						// The face-up flag is written after each tableau card. Start reads the
 						// vector two items at a time.
-						vr.Add(c.isFront?1:0);
+						cards.Add(c.isFront?1:0);
 					}
-					buff.WriteIntVector (vr);
+					buff.WriteIntVector (cards);
 				}
 				buff.WriteInt (Global.getInstance ().m_gameCode);
 				buff.WriteString (m_score);
@@ -2110,12 +2110,12 @@ namespace Klondike
 		public void settingsBtn()
 		{
 			m_audioSource.PlayOneShot (m_audioClip_btn);
-			List<string> arr = new List<string> ();
-			arr.Add (Global.getInstance().getString ("HowToPlay"));
-			arr.Add (Global.getInstance().getString ("Tips"));
-			arr.Add (Global.getInstance().getString ("Scoring"));
-			arr.Add (Global.getInstance().getString ("Statistics"));
-			m_bottomMenu.show (arr, settingsBtnCallback,Global.getInstance().getString ("SettingsTitle"), true);
+			List<string> titles = new List<string> ();
+			titles.Add (Global.getInstance().getString ("HowToPlay"));
+			titles.Add (Global.getInstance().getString ("Tips"));
+			titles.Add (Global.getInstance().getString ("Scoring"));
+			titles.Add (Global.getInstance().getString ("Statistics"));
+			m_bottomMenu.show (titles, settingsBtnCallback,Global.getInstance().getString ("SettingsTitle"), true);
 		}
 
 		public void settingsBtnCallback(string btnName)
@@ -2141,26 +2141,26 @@ namespace Klondike
 		public void playBtn()
 		{
 			m_audioSource.PlayOneShot (m_audioClip_btn);
-			List<string> arr = new List<string> ();
-			arr.Add (Global.getInstance().getString ("NewReplay"));
-			arr.Add (Global.getInstance().getString ("NewSelect"));
-			arr.Add (Global.getInstance().getString ("NewRandom"));
-			m_bottomMenu.show (arr, playBtnCallback,Global.getInstance().getString ("NewTitle"), false);
+			List<string> titles = new List<string> ();
+			titles.Add (Global.getInstance().getString ("NewReplay"));
+			titles.Add (Global.getInstance().getString ("NewSelect"));
+			titles.Add (Global.getInstance().getString ("NewRandom"));
+			m_bottomMenu.show (titles, playBtnCallback,Global.getInstance().getString ("NewTitle"), false);
 		}
 
 		private void playBtnCallback(string btnName)
 		{
-			int r = -1;
+			int codeType = -1;
 			if (Global.getInstance().getString ("NewRandom") == btnName) 
 			{
 				// After more than 6 games played, random picks eGameCodeType 0, otherwise 1.
 				if (Global.getInstance ().m_vecGameCodePlayed.Count > 6) 
 				{
-					r = 0;
+					codeType = 0;
 				} 
 				else 
 				{
-					r = 1;
+					codeType = 1;
 				}
 			}
 			else if (Global.getInstance().getString ("NewReplay") == btnName) 
@@ -2171,9 +2171,9 @@ namespace Klondike
 			{
 				m_inputPanel.show ();
 			}
-			if (r >= 0) 
+			if (codeType >= 0) 
 			{
-				Global.getInstance ().genGameCodeAndSet ((Global.eGameCodeType)r);
+				Global.getInstance ().genGameCodeAndSet ((Global.eGameCodeType)codeType);
 				reset ();
 			}
 		}
