@@ -453,7 +453,7 @@ namespace Klondike
 						float duration  = 0.8f;
 						m_vecRotation.Clear ();
 						m_rotationInterval = 0.8f;
-						for(int i=0;i<4;i++)
+						for(int i=0;i<FC_Size_Foundations;i++)
 						{
 							cardArr foundation = m_foundations [i];
 							Vector2 tarPos  = foundationsTarPoss[i%4];
@@ -466,8 +466,8 @@ namespace Klondike
 								// The first tween overshoots to 30 times the lerp fraction before
 								// settling. The last card of foundation 3 then starts the rotation
 								// loop.
-								seq.Append (c.trans.DOLocalMove (Vector2.Lerp(nextPos,tarPos,(float)(j+1)/(float)(foundation.Count+1)*30f), duration).SetDelay(delayTime).SetEase(Ease.OutSine));
-								seq.Append (c.trans.DOLocalMove (Vector2.Lerp (nextPos, tarPos, (float)(j+1) / (float)(foundation.Count + 1)), duration).SetEase (Ease.OutSine));
+								seq.Append (c.trans.DOLocalMove (Vector2.Lerp(nextPos,tarPos,(j+1)/(float)(foundation.Count+1)*30f), duration).SetDelay(delayTime).SetEase(Ease.OutSine));
+								seq.Append (c.trans.DOLocalMove (Vector2.Lerp (nextPos, tarPos, (j+1) / (float)(foundation.Count + 1)), duration).SetEase (Ease.OutSine));
 								if(i==3&&j==0)
 								{
 									seq.OnComplete (delegate() {
@@ -1346,7 +1346,7 @@ namespace Klondike
 				}
 				// card>>4 is the suit index, so the particle prefab is chosen per suit and
 				// m_parSys_foundations needs one entry per suit in "cdhs" order.
-				GameObject go = Instantiate (m_parSys_foundations [movedCard.card >> 4], m_transform_card.parent) as GameObject;
+				GameObject go = Instantiate (m_parSys_foundations [movedCard.card >> 4], m_transform_card.parent);
 				go.transform.localPosition = movedCard.trans.localPosition;
 				go.transform.rotation = movedCard.trans.rotation;
 				go.transform.localScale = movedCard.trans.localScale;
@@ -1744,7 +1744,7 @@ namespace Klondike
 						column++;
 						// After each pass the start column moves right by one. Example: pass 0
 						// fills columns 0-6, pass 1 fills 1-6, and so on until startColumn reaches 7.
-						if (column >= 7) {
+						if (column >= FC_Size_Tableaus) {
 							startColumn++;
 							column = startColumn;
 						}
@@ -2045,8 +2045,7 @@ namespace Klondike
 		RectTransform getCardTransform(int card)
 		{
 			string name = getSymbol (card).ToString () + getSuit (card);
-			RectTransform trans = m_transform_card.Find (name) as RectTransform;
-			return trans;
+			return m_transform_card.Find (name) as RectTransform;
 		}
 
 		bool isSuitVary(int card1,int card2)
