@@ -76,8 +76,8 @@ namespace Freecell
         {
             // Puts the stored count at 999 once the store page is opened.
             PlayerPrefs.SetInt("Prefs_PromoteShowedTimes",999);
-            string appRul = string.Format("market://details?id={0}", "com.evretra.klondike");
-            Application.OpenURL(appRul);
+            string appUrl = string.Format("market://details?id={0}", "com.evretra.klondike");
+            Application.OpenURL(appUrl);
         }
     }
 }
